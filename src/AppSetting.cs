@@ -6,8 +6,6 @@ namespace BlogReader
 	using System.Xml.XPath;
 	using System.Xml.Serialization;
 	using System.Runtime.Serialization.Formatters.Binary;
-	using SandDock;
-	using SandBar;
 	/// <summary>
 	/// 保存和加载设置
 	/// </summary>

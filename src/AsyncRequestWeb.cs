@@ -128,7 +128,7 @@ namespace BlogReader
 								break;
 						};
 						break;
-					} catch (ICSharpCode.SharpZipLib.ZipException) {
+					} catch (ICSharpCode.SharpZipLib.SharpZipBaseException) {
 						if (first && encoding.Equals("deflate")) {
 							strmSource.Seek(0,System.IO.SeekOrigin.Begin);
 							stmTemp = new InflaterInputStream(strmSource, new ICSharpCode.SharpZipLib.Zip.Compression.Inflater(true));

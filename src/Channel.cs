@@ -531,7 +531,7 @@ namespace BlogReader
 			bool ff = false;
 			try
 			{
-				request = new AsyncRequestWeb(url,this._Feed.LastModified);
+				request = new AsyncRequestWeb(url,this._Feed==null?DateTime.MinValue:this._Feed.LastModified);
 				//如果数据没有更新，直接返回true
 				if ( !request.IsModified)
 				{

@@ -52,6 +52,12 @@ namespace BlogReader
 			this._SourceTitle = item.SourceTitle;
 			this._SourceUrl = item.SourceUrl;
 		}
+		public void Remove()
+		{
+			this._FavoriteCategory.Items.Remove(this);
+			if(this._LVIItem != null && this._LVIItem.ListView != null)
+				this._LVIItem.Remove();
+		}
 		#region IItem成员,属性均只读
 		public string Title
 		{

@@ -8,8 +8,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Windows;
 using ICSharpCode.SharpZipLib.GZip;
-using SandDock;
-using SandDock.Win32;
 
 namespace BlogReader
 {

@@ -59,6 +59,22 @@ namespace BlogReader
 			this._Channel=channel;
 		}
 
+		/// <summary>
+		/// Takes the item out of its channel and the feed's counts (the error row is not counted),
+		/// and its row out of the list, on the list's own thread.
+		/// </summary>
+		public void Remove()
+		{
+			_Channel.Items.Remove(this);
+			_Channel.IsChanged=true;
+			if (_Channel.Feed!=null && _Link!="Error")
+				_Channel.Feed.UpdateCount(1,_IsReaded?0:1);
+			LVIItem lviItem=_LVIItem;
+			if (lviItem!=null && lviItem.ListView!=null)
+				lviItem.ListView.Invoke(new System.Windows.Forms.MethodInvoker(lviItem.Remove));
+			_LVIItem=null;
+		}
+
 		// 序列化
 
 		/// <summary>
@@ -238,7 +254,7 @@ namespace BlogReader
 
 			it=xPathNavigator.SelectChildren("link",@"http://purl.org/atom/ns#");
 			if(it.MoveNext())
-				_Link=it.Current.Value.Trim();
+				_Link=it.Current.GetAttribute("href","").Trim();
 			else
 				return false;
 
@@ -888,7 +904,7 @@ namespace BlogReader
 			
 			try
 			{
-				AsyncRequestWeb request=new AsyncRequestWeb(_CommentRss,DateTime.Now);
+				AsyncRequestWeb request=new AsyncRequestWeb(_CommentRss,DateTime.MinValue);
 				doc.Load(request.WebStream);
 			}
 			catch {

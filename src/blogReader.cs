@@ -1,8 +1,6 @@
 namespace BlogReader
 {
 	using System.Xml.Serialization;
-	using SandDock;
-	using SandBar;
 	/// <summary>
 	/// 全局变量设置
 	/// </summary>

@@ -112,6 +112,7 @@ namespace BlogReader
         private System.Windows.Forms.NotifyIcon notifyIcon;
         private System.Windows.Forms.Timer timerRefreshChannel;
         private System.Windows.Forms.Timer timerListView;
+        private System.Windows.Forms.Timer timerSaveChannel;
         private System.Windows.Forms.StatusBar statusBar;
         private AxSHDocVw.AxWebBrowser axWebBrowser;
         private TD.SandBar.MenuBar menuBarMain;
@@ -290,6 +291,7 @@ namespace BlogReader
             this.notifyIcon = new System.Windows.Forms.NotifyIcon(this.components);
             this.timerRefreshChannel = new System.Windows.Forms.Timer(this.components);
             this.timerListView = new System.Windows.Forms.Timer(this.components);
+            this.timerSaveChannel = new System.Windows.Forms.Timer(this.components);
             this.statusBar = new System.Windows.Forms.StatusBar();
             this.statusBarBrowser = new System.Windows.Forms.StatusBarPanel();
             this.statusBarProgress = new System.Windows.Forms.StatusBarPanel();
@@ -923,6 +925,7 @@ namespace BlogReader
             this.lvmuiPostComment.Index = 0;
             this.lvmuiPostComment.Shortcut = System.Windows.Forms.Shortcut.CtrlP;
             this.lvmuiPostComment.Text = "回复评论(&P)";
+            this.lvmuiPostComment.Click += new System.EventHandler(this.lvmuiPostComment_Click);
             // 
             // lvmuiMarkReaded
             // 
@@ -1238,6 +1241,12 @@ namespace BlogReader
             // 
             this.timerListView.Interval = 1500;
             this.timerListView.Tick += new System.EventHandler(this.timerListView_Tick);
+            // 
+            // timerSaveChannel
+            // 
+            this.timerSaveChannel.Enabled = true;
+            this.timerSaveChannel.Interval = 300000;
+            this.timerSaveChannel.Tick += new System.EventHandler(this.timerSaveChannel_Tick);
             // 
             // statusBar
             // 
@@ -2305,6 +2314,7 @@ namespace BlogReader
 			Feed feed = new Feed(fc, channel, _Url);
 			FeedTreeNode newFtn = new FeedTreeNode(feed);
 
+			channel.IsChanged = true;
 			channel.Save();
 			_MainChannels.Add(channel);
 
