@@ -96,7 +96,6 @@ namespace BlogReader
 			this.tvFeeds.Name = "tvFeeds";
 			this.tvFeeds.Size = new System.Drawing.Size(336, 280);
 			this.tvFeeds.TabIndex = 1;
-			this.tvFeeds.AfterCheck += new System.Windows.Forms.TreeViewEventHandler(this.tvFeeds_AfterCheck);
 			// 
 			// btnOK
 			// 
@@ -155,19 +154,6 @@ namespace BlogReader
 			node.Checked = isChecked;
 			foreach (TreeNode child in node.Nodes)
 				SetChecked(child, isChecked);
-		}
-
-		/// <summary>
-		/// 勾选目录时同时勾选其下全部Blog；勾选Blog时同时勾选其所在目录
-		/// </summary>
-		private void tvFeeds_AfterCheck(object sender, System.Windows.Forms.TreeViewEventArgs e)
-		{
-			if (e.Action == TreeViewAction.Unknown) return;
-			foreach (TreeNode child in e.Node.Nodes)
-				SetChecked(child, e.Node.Checked);
-			if (e.Node.Checked)
-				for (TreeNode parent = e.Node.Parent; parent != null; parent = parent.Parent)
-					parent.Checked = true;
 		}
 
 		/// <summary>

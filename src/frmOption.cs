@@ -251,7 +251,7 @@ namespace BlogReader
 			int maxThread, threadTimeOut, maxNotifier, port = 0;
 			if (!ParseNumber(txtMaxThread, "最大线程数", 1, int.MaxValue, out maxThread)) return;
 			if (!ParseNumber(txtThreadTimeOut, "线程超时", 1, int.MaxValue, out threadTimeOut)) return;
-			if (!ParseNumber(txtMaxNotifier, "消息框数", 0, 100, out maxNotifier)) return;
+			if (!ParseNumber(txtMaxNotifier, "消息框数", 1, 100, out maxNotifier)) return;
 			string address = txtProxyAddress.Text.Trim();
 			if (address.Length > 0 || txtProxyPort.Text.Trim().Length > 0)
 				if (!ParseNumber(txtProxyPort, "代理服务器端口", address.Length > 0 ? 1 : 0, 65535, out port)) return;
