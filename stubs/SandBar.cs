@@ -123,7 +123,7 @@ namespace TD.SandBar
 
         protected void RaiseActivateOnClick(ToolStripItem item)
         {
-            item.Click += delegate (object sender, EventArgs e) { OnActivate(e); };
+            item.Click += delegate (object sender, EventArgs e) { if (enabled) OnActivate(e); };
         }
     }
 

@@ -178,9 +178,9 @@ namespace TD.SandDock
         {
             base.OnPaint(e);
             Rectangle caption = new Rectangle(0, 0, Width, CaptionHeight);
-            using (Brush back = new SolidBrush(SystemColors.ActiveCaption))
+            using (Brush back = new SolidBrush(SystemColors.InactiveCaption))
                 e.Graphics.FillRectangle(back, caption);
-            TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(4, 0, Width - 8, CaptionHeight), SystemColors.ActiveCaptionText,
+            TextRenderer.DrawText(e.Graphics, Text, Font, new Rectangle(4, 0, Width - 8, CaptionHeight), SystemColors.InactiveCaptionText,
                 TextFormatFlags.Left | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.SingleLine);
         }
     }
