@@ -139,7 +139,7 @@ namespace BlogReader
 			{
 				File.Delete(feed.FileName);
 				stream = File.Open(feed.FileName, FileMode.Create);
-				desStream = File.Open(feed.desFileName,FileMode.Create);
+				desStream = File.Open(feed.desFileName,FileMode.OpenOrCreate);
 				binFormat.Serialize(stream, 2);
 				binFormat.Serialize(stream, _Title);
 				binFormat.Serialize(stream, _Description);
@@ -452,8 +452,7 @@ namespace BlogReader
 				{
 					Item item = new Item(this);
 					if (item.ParseRss10(items.Current))
-						arrItems[i] = item;
-					i++;
+						arrItems[i++] = item;
 				}
 				i--;
 				for ( ; i>=0; i--)
@@ -495,8 +494,7 @@ namespace BlogReader
 				{
 					Item item = new Item(this);
 					if (item.ParseAtom03(items.Current))
-						arrItems[i] = item;
-					i++;
+						arrItems[i++] = item;
 				}
 				i--;
 				for ( ; i>=0; i--)

@@ -1061,7 +1061,7 @@ namespace BlogReader
 		/// <summary>
 		/// 
 		/// </summary>
-		static public Char [] EscapedChars =new char[]{'\\', '$', '^', '{', '[', '(', '|', ')', '*', '+', '?'};
+		static public Char [] EscapedChars =new char[]{'\\', '$', '^', '{', '[', '(', '|', ')', '*', '+', '?', '.'};
 
 
 		/// <summary>
