@@ -54,14 +54,16 @@ namespace BlogReader.Tests
 				{
 					string feeds = Path.Combine(Path.GetTempPath(), "brfeeds-" + Guid.NewGuid().ToString("N"));
 					CopyDir(Path.Combine(Root, "stubs", "feeds"), feeds);
-					var psi = new ProcessStartInfo("python3", "-u \"" + Path.Combine(Root, "stubs", "blogserver.py") + "\" --port 0 --root \"" + feeds + "\"");
+					// The server stops when this process ends and closes its standard input.
+					string command = "python3 -u '" + Path.Combine(Root, "stubs", "blogserver.py") + "' --port 0 --root '" + feeds + "' 2>/dev/null & read line; kill $!";
+					var psi = new ProcessStartInfo("sh", "-c \"" + command + "\"");
 					psi.UseShellExecute = false;
+					psi.RedirectStandardInput = true;
 					psi.RedirectStandardOutput = true;
 					_server = Process.Start(psi);
 					string line = _server.StandardOutput.ReadLine();
 					_port = int.Parse(line.Substring(line.LastIndexOf(':') + 1).Trim());
 					FeedsDir = feeds;
-					AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { _server.Kill(); } catch { } };
 				}
 			}
 			AppSetting.Proxy.Address = "127.0.0.1";
