@@ -187,7 +187,7 @@ namespace BlogReader
 			_Description = channel.Description;
 			_Url = Url;
 			_FileName = MakeFileNameFromUrl(Url);
-			_LastModified = System.DateTime.Now;
+			_LastModified = channel.Items.Count > 0 ? System.DateTime.Now : DateTime.MinValue;
 			_LastRefresh = System.DateTime.Now;
 			_ParentCategory = parentCategory;		
 			parentCategory.Feeds.Add(this);
