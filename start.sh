@@ -20,7 +20,9 @@ if [ ! -f run/setting.xml ]; then
 </blogReader>
 XML
 fi
-python3 stubs/blogserver.py --port "$port" &
+# The server serves a copy of the sample feeds, kept in run/, so posted comments stay out of stubs/.
+[ -d run/feeds ] || cp -r stubs/feeds run/feeds
+python3 stubs/blogserver.py --port "$port" --root run/feeds &
 server=$!
 trap 'kill $server 2>/dev/null || true' EXIT
 cd run
