@@ -31,32 +31,14 @@ namespace BlogReader.Tests
 			Harness.WhenShown("MessageBoxForm", f => f.DialogResult = result);
 		}
 
-		/// <summary>Types a label in the edit box the tree opened and ends the edit, as Enter does.</summary>
-		static void TypeLabel(TreeView tree, TreeNode node, string label)
-		{
-			tree.Controls.OfType<TextBox>().Single().Text = label;
-			node.EndEdit(false);
-		}
-
 		/// <summary>Selects parent, 添加目录, then names the new folder.</summary>
 		static FeedTreeNode AddFolder(frmMain form, TreeView tree, TreeNode parent, string name)
 		{
 			tree.SelectedNode = parent;
 			Click(form, "tvmuiAddCategory_Click");
 			var node = (FeedTreeNode)tree.SelectedNode;
-			TypeLabel(tree, node, name);
+			Harness.TypeLabel(tree, node, name);
 			return node;
-		}
-
-		/// <summary>Drags node over the centre of target and drops it; returns the effect shown.</summary>
-		static DragDropEffects Drag(frmMain form, TreeView tree, TreeNode node, TreeNode target)
-		{
-			Rectangle b = target.Bounds;
-			Point p = tree.PointToScreen(new Point(b.X + b.Width / 2, b.Y + b.Height / 2));
-			var e = new DragEventArgs(new DataObject(node), 0, p.X, p.Y, DragDropEffects.Move, DragDropEffects.None);
-			Harness.Call(form, "treeView_DragOver", tree, e);
-			Harness.Call(form, "treeView_DragDrop", tree, e);
-			return e.Effect;
 		}
 
 		static string[] Texts(TreeNode node)
@@ -82,15 +64,15 @@ namespace BlogReader.Tests
 
 				FeedTreeNode a = AddFolder(form, tree, root, "A"), b = AddFolder(form, tree, root, "B");
 				Assert.Equal(new[] { "A", "B" }, new[] { a.IFeed.Name, b.IFeed.Name });
-				Assert.Equal(DragDropEffects.Move, Drag(form, tree, weblog, a));
-				Assert.Equal(DragDropEffects.Move, Drag(form, tree, a, b));
-				Assert.Equal(DragDropEffects.None, Drag(form, tree, b, a)); // not into its own subfolder
+				Assert.Equal(DragDropEffects.Move, Harness.Drop(form, weblog, a));
+				Assert.Equal(DragDropEffects.Move, Harness.Drop(form, a, b));
+				Assert.Equal(DragDropEffects.None, Harness.Drop(form, b, a)); // not into its own subfolder
 				Assert.Same(b, weblog.Parent.Parent);
 				Assert.Equal(new[] { "B(3/3)", "A(3/3)", "订阅的全部Blogs(5/5)" }, new[] { b.Text, a.Text, root.Text });
 
 				tree.SelectedNode = weblog;
 				Click(form, "tvmuiRename_Click");
-				TypeLabel(tree, weblog, "Renamed");
+				Harness.TypeLabel(tree, weblog, "Renamed");
 				Assert.Equal("Renamed", weblog.Feed.Name);
 				Click(form, "tvmuiCopyLink_Click");
 				Assert.Equal(url, Clipboard.GetText());

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -158,6 +159,28 @@ namespace BlogReader.Tests
 			Assert.True(Pump(() => btnSubscribe.Enabled), "订阅 stays disabled for " + url);
 			btnSubscribe.PerformClick();
 			Wait(200);
+		}
+
+		/// <summary>
+		/// Drags data over the centre of the target node of frmMain's tree and drops it there, as the
+		/// tree's drag events do; returns the effect DragOver chose.
+		/// </summary>
+		public static DragDropEffects Drop(frmMain form, object data, TreeNode target)
+		{
+			TreeView tree = Get<TreeView>(form, "treeView");
+			System.Drawing.Rectangle r = target.Bounds;
+			System.Drawing.Point p = tree.PointToScreen(new System.Drawing.Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+			var e = new DragEventArgs(new DataObject(data), 0, p.X, p.Y, DragDropEffects.Move, DragDropEffects.None);
+			Call(form, "treeView_DragOver", tree, e);
+			Call(form, "treeView_DragDrop", tree, e);
+			return e.Effect;
+		}
+
+		/// <summary>Types a label in the edit box the tree opened and ends the edit, as Enter does.</summary>
+		public static void TypeLabel(TreeView tree, TreeNode node, string label)
+		{
+			tree.Controls.OfType<TextBox>().Single(b => b.Visible).Text = label;
+			node.EndEdit(false);
 		}
 
 		/// <summary>文件 › 退出: closes the program, which saves everything.</summary>

@@ -98,13 +98,13 @@ namespace BlogReader.Tests
 				Click(form, "lvmuiFavorite");
 				Assert.Equal(new[] { rows[0] }, old.FavoriteCategory.Items.Cast<FavoriteItem>().Select(i => i.Title));
 				Select(form, 1, 2);
-				Assert.Equal(DragDropEffects.Move, Drop(form, List(form).Items[1], reading));
+				Assert.Equal(DragDropEffects.Move, Harness.Drop(form, List(form).Items[1], reading));
 				Assert.Equal(2, reading.FavoriteCategory.Items.Count);
 
-				Assert.Equal(DragDropEffects.Move, Drop(form, reading, old));
+				Assert.Equal(DragDropEffects.Move, Harness.Drop(form, reading, old));
 				Assert.Same(old, reading.Parent);
 				Assert.Same(old.FavoriteCategory, reading.FavoriteCategory.ParentCategory);
-				Assert.Equal(DragDropEffects.None, Drop(form, old, reading));   // not into its own child
+				Assert.Equal(DragDropEffects.None, Harness.Drop(form, old, reading));   // not into its own child
 
 				tree.SelectedNode = reading;
 				Assert.Equal(Sorted(rows[1], rows[2]), Titles(form));
@@ -374,25 +374,10 @@ namespace BlogReader.Tests
 			var node = (FavoriteTreeNode)tree.SelectedNode;
 			Assert.Same(parent, node.Parent);
 			Assert.True(Harness.Pump(() => node.IsEditing, 2000), "no label edit");
-			TextBox box = tree.Controls.OfType<TextBox>().Single(b => b.Visible);
-			box.Text = name;
-			node.EndEdit(false);
+			Harness.TypeLabel(tree, node, name);
 			Assert.Equal(name, node.Text);
 			Assert.Equal(name, node.FavoriteCategory.Name);
 			return node;
-		}
-
-		/// <summary>Drags data over the target node and drops it there as the tree's drag events do; returns the effect.</summary>
-		static DragDropEffects Drop(frmMain form, object data, TreeNode target)
-		{
-			TreeView tree = Tree(form);
-			Rectangle r = target.Bounds;
-			Point p = tree.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
-			var e = new DragEventArgs(new DataObject(data), 0, p.X, p.Y, DragDropEffects.Move, DragDropEffects.None);
-			Harness.Call(form, "treeView_DragOver", tree, e);
-			if (e.Effect == DragDropEffects.Move)
-				Harness.Call(form, "treeView_DragDrop", tree, e);
-			return e.Effect;
 		}
 
 		static GridItem GridItemOf(PropertyGrid grid, string label)
