@@ -7,6 +7,7 @@ dpkg -s mono-complete >/dev/null 2>&1 || need="$need mono-complete"
 command -v xvfb-run >/dev/null || need="$need xvfb"
 command -v xauth >/dev/null || need="$need xauth"
 command -v gcc >/dev/null || need="$need gcc"
+command -v pkg-config >/dev/null || need="$need pkg-config"
 if [ -n "$need" ]; then
 	apt-get update -qq
 	DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $need >/dev/null

@@ -189,6 +189,7 @@ namespace BlogReader.Tests
 				frmTaskbarNotifier notice = null;
 				Assert.True(Harness.Pump(() => (notice = Harness.Get<frmTaskbarNotifier[]>(form, "_frmTaskbarNotifiers")[0]) != null), "no notice");
 				Assert.Same(r, Harness.Get<Channel>(notice, "_Channel"));
+				Assert.True(Harness.Pump(() => notice.Visible), "the notice doesn't show");
 				Assert.True(Harness.Pump(() => idle() && List(form).Items.Count == 3), "list: " + List(form).Items.Count);
 				Assert.Equal("r3", Row(form, 0).Text);
 				Assert.Equal("Refresh R(3/3)", r.Feed.FeedTreeNode.Text);
@@ -256,6 +257,7 @@ namespace BlogReader.Tests
 				Assert.True(Harness.Pump(() => list.Items.Count == 5 && Row(form, 1).CommentItem != null), "rows: " + list.Items.Count);
 				Assert.Equal(new[] { "Carol", "Dave" }, new[] { Row(form, 1).SubItems[2].Text, Row(form, 2).SubItems[2].Text }.OrderBy(t => t));
 				Assert.True(Row(form, 1).IndentLevel == 1 && Row(form, 2).IndentLevel == 1 && Row(form, 2).CommentItem != null);
+				Assert.True(Row(form, 1).IndentCount == 1 && Row(form, 2).IndentCount == 1, "comment rows not indented");
 				Assert.Equal("The old lighthouse", Row(form, 3).Text);
 
 				Harness.Call(form, "listView_MouseDown", list, click);
