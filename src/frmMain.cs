@@ -1775,6 +1775,8 @@ namespace BlogReader
 					lvmuiOpenNewWindow.Visible=true;
 					if(lvi.FavoriteItem == null)
 					{
+						lvmuiMarkAllReaded.Visible=true;
+						lvmuiMarkAllUnread.Visible=true;
 						IItem item = lvi.IItem;
 						if(item.IsReaded == true)
 						{
@@ -1786,6 +1788,7 @@ namespace BlogReader
 							lvmuiMarkReaded.Visible=true;
 							lvmuiMarkUnread.Visible=false;
 						}
+						lvmuiPostComment.Visible = lvi.Item != null;
 						if(lvi.Item == null)
 						{
 							lvmuiDelete.Visible=false;
@@ -1800,6 +1803,7 @@ namespace BlogReader
 					}
 					else
 					{
+						lvmuiPostComment.Visible=false;
 						lvmuiMarkAllReaded.Visible=false;
 						lvmuiMarkAllUnread.Visible=false;
 						lvmuiMarkReaded.Visible=false;
@@ -1832,6 +1836,17 @@ namespace BlogReader
 		private void listView_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			LVIItem li = listView.GetItemAt(e.X, e.Y) as LVIItem;
+			// Mono shows the menu before MouseUp and leaves the row under a right-click unselected:
+			// the row is selected, as Windows does, and the entries are set here.
+			if(e.Button == MouseButtons.Right)
+			{
+				if(li != null && !li.Selected)
+				{
+					listView.SelectedItems.Clear();
+					li.Selected = true;
+				}
+				listView_MouseUp(sender, e);
+			}
 			if(li == null)return;
 			if(e.Button == MouseButtons.Left && e.X >= 0 && e.X <= 15)
 			{

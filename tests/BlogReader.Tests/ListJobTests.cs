@@ -79,6 +79,38 @@ namespace BlogReader.Tests
 			});
 		}
 
+		[Fact]
+		public void RightClickSelectsTheRowAndOffersTheEntriesThatFitIt()
+		{
+			Harness.Ui(() =>
+			{
+				frmMain form = StartWith("rss20.xml");
+				ListView list = List(form);
+				TreeView tree = Tree(form);
+				Select(form, 0);
+				Click(form, "lvmuiMarkReaded");
+				Click(form, "lvmuiFavorite");
+
+				RightClick(form, list.Items[1].Bounds.Y + 2);
+				Assert.Equal(new[] { 1 }, list.SelectedIndices.Cast<int>());
+				Assert.Equal((true, false, true), (Shown(form, "lvmuiMarkReaded"), Shown(form, "lvmuiMarkUnread"), Shown(form, "lvmuiPostComment")));
+				Click(form, "lvmuiMarkReaded");
+				Assert.Equal("Sample Weblog(1/3)", tree.Nodes[0].Nodes[0].Text);
+
+				RightClick(form, list.ClientSize.Height - 3);
+				Assert.DoesNotContain(new[] { "lvmuiPostComment", "lvmuiCopy", "lvmuiDelete", "lvmuiMarkReaded", "lvmuiMarkUnread", "lvmuiGroup" }, n => Shown(form, n));
+
+				tree.SelectedNode = tree.Nodes[1];
+				RightClick(form, list.Items[0].Bounds.Y + 2);
+				Assert.Equal((false, false, true), (Shown(form, "lvmuiPostComment"), Shown(form, "lvmuiMarkAllReaded"), Shown(form, "lvmuiDelete")));
+
+				tree.SelectedNode = tree.Nodes[0].Nodes[0];
+				RightClick(form, list.Items[0].Bounds.Y + 2);
+				Assert.Equal((true, true, true), (Shown(form, "lvmuiMarkUnread"), Shown(form, "lvmuiPostComment"), Shown(form, "lvmuiMarkAllReaded")));
+				Harness.Exit(form);
+			});
+		}
+
 		// ---- job 7: favorites -----------------------------------------------------------------
 
 		[Fact]
@@ -349,6 +381,16 @@ namespace BlogReader.Tests
 		{
 			Select(form, List(form).Items.Cast<ListViewItem>().First(i => i.Text == title).Index);
 		}
+
+		/// <summary>A right-click at the height y of the list, as frmMain's mouse handlers get it.</summary>
+		static void RightClick(frmMain form, int y)
+		{
+			var e = new MouseEventArgs(MouseButtons.Right, 1, 40, y, 0);
+			Harness.Call(form, "listView_MouseDown", List(form), e);
+			StopReadTimer(form);
+		}
+
+		static bool Shown(frmMain form, string entry) { return Harness.Get<MenuItem>(form, entry).Visible; }
 
 		static void StopReadTimer(frmMain form) { Harness.Get<Timer>(form, "timerListView").Stop(); }
 
