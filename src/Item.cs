@@ -983,8 +983,8 @@ namespace BlogReader
 				if(writeStream!=null)
 					writeStream.Close();
 			}
-			System.Net.HttpWebResponse httpWebResponse1 =(System.Net.HttpWebResponse)httpWebRequest1.GetResponse();
-			return httpWebResponse1.StatusCode;
+			using(System.Net.HttpWebResponse httpWebResponse1 =(System.Net.HttpWebResponse)httpWebRequest1.GetResponse())
+				return httpWebResponse1.StatusCode;
 		}
 
 		#endregion

@@ -1659,6 +1659,10 @@ namespace BlogReader
 						return;
 					favoriteNode.FavoriteCategory.Delete();
 					favoriteNode.Remove();
+					// 收藏 goes to the root again when the current folder is gone with this one.
+					for(FavoriteCategory fc = _currentFavoriteCategory; fc != null; fc = fc.ParentCategory)
+						if(fc == favoriteNode.FavoriteCategory)
+							_currentFavoriteCategory = _rootFavoriteCategory.FavoriteTreeNode.SetCurrentNode(_currentFavoriteCategory);
 				}
 			}
 		}
@@ -2684,7 +2688,9 @@ namespace BlogReader
 		{
 			if(muiToolFeedProperty.Checked==false)
 			{
-				FeedTreeNode feedTreeNode = (FeedTreeNode)treeView.SelectedNode;
+				FeedTreeNode feedTreeNode = treeView.SelectedNode as FeedTreeNode;
+				if(feedTreeNode == null)
+					return;
 				if(feedTreeNode.Feed != null)
 					propertyGrid.SelectedObject = feedTreeNode.Feed;
 				else

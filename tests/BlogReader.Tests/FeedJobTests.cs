@@ -287,8 +287,12 @@ namespace BlogReader.Tests
 				Harness.Get<TextBox>(post, "txtAuthor").Text = "Zoe";
 				Harness.Get<TextBox>(post, "txtTitle").Text = "Re: talk";
 				Harness.Get<TextBox>(post, "txtComment").Text = "Nice talk.";
-				Harness.Get<Button>(post, "btnSend").PerformClick();
-				Assert.StartsWith("发送成功", Harness.Get<Label>(post, "lblStatus").Text);
+				// The third post to one blog too: each answer gives its connection back.
+				for (int i = 0; i < 3; i++)
+				{
+					Harness.Get<Button>(post, "btnSend").PerformClick();
+					Assert.StartsWith("发送成功", Harness.Get<Label>(post, "lblStatus").Text);
+				}
 				string comments = File.ReadAllText(Path.Combine(Harness.FeedsDir, "comments", "fj-" + id + ".xml"));
 				Assert.Contains("Nice talk.", comments);
 				Assert.Contains("Zoe", comments);

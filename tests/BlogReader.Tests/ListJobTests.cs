@@ -163,7 +163,51 @@ namespace BlogReader.Tests
 			});
 		}
 
+		[Fact]
+		public void DeletingTheFolderThatHoldsTheCurrentOneSendsFavoritesToTheRoot()
+		{
+			Harness.Ui(() =>
+			{
+				frmMain form = StartWith("rss20.xml");
+				TreeView tree = Tree(form);
+				var favorites = (FavoriteTreeNode)tree.Nodes[1];
+				FavoriteTreeNode outer = AddFolder(form, favorites, "Outer");
+				AddFolder(form, outer, "Inner");   // now the current folder
+
+				tree.SelectedNode = outer;
+				Harness.WhenShown("MessageBoxForm", Ok);
+				Click(form, "tvmuiDelete");
+				Assert.Empty(favorites.Nodes);
+				tree.SelectedNode = tree.Nodes[0].Nodes[0];
+				Select(form, 0);
+				Click(form, "lvmuiFavorite");
+				Assert.Equal(new[] { Rows(form)[0] }, favorites.FavoriteCategory.Items.Cast<FavoriteItem>().Select(i => i.Title));
+				Assert.Equal(Color.Red, favorites.ForeColor);
+				Harness.Exit(form);
+			});
+		}
+
 		// ---- job 9: feed and folder properties ------------------------------------------------
+
+		[Fact]
+		public void FeedPropertyDoesNothingWithAFavoriteFolderOrNothingSelected()
+		{
+			Harness.Ui(() =>
+			{
+				frmMain form = StartWith();
+				TreeView tree = Tree(form);
+				var grid = Harness.Get<PropertyGrid>(form, "propertyGrid");
+				foreach (TreeNode node in new[] { tree.Nodes[1], null })
+				{
+					tree.SelectedNode = node;
+					Click(form, "muiToolFeedProperty");
+					Harness.Wait(300);
+					Assert.False(grid.Visible || Harness.Get<TD.SandBar.MenuButtonItem>(form, "muiToolFeedProperty").Checked);
+				}
+				Assert.True(form.Visible);
+				Harness.Exit(form);
+			});
+		}
 
 		[Fact]
 		public void PropertyGridShowsSettingsPassesFolderValuesAndCollapses()
