@@ -1207,6 +1207,7 @@ namespace BlogReader
             // 
             this.tvmuiSortByName.Index = 10;
             this.tvmuiSortByName.Text = "按名称排序(&B)";
+            this.tvmuiSortByName.Click += new System.EventHandler(this.tvmuiSortByName_Click);
             // 
             // menuItem7
             // 
@@ -1692,6 +1693,44 @@ namespace BlogReader
 		private void tvmuiProperty_Click(object sender, System.EventArgs e)
 		{
 			this.muiToolFeedProperty_Activate(sender, e);
+		}
+
+		private void tvmuiSortByName_Click(object sender, System.EventArgs e)
+		{
+			TreeNode node = treeView.SelectedNode;
+			FeedTreeNode feedNode = node as FeedTreeNode;
+			FavoriteTreeNode favoriteNode = node as FavoriteTreeNode;
+			if((feedNode == null || feedNode.FeedCategory == null) && favoriteNode == null)
+				return;
+			TreeNode[] children = new TreeNode[node.Nodes.Count];
+			node.Nodes.CopyTo(children, 0);
+			// Feeds first, then sub-folders, as FeedTreeNode builds the tree; each in name order.
+			Array.Sort(children, delegate(TreeNode a, TreeNode b)
+			{
+				if(favoriteNode != null)
+					return string.Compare(((FavoriteTreeNode)a).FavoriteCategory.Name, ((FavoriteTreeNode)b).FavoriteCategory.Name);
+				FeedTreeNode fa = (FeedTreeNode)a, fb = (FeedTreeNode)b;
+				if((fa.Feed == null) != (fb.Feed == null))
+					return fa.Feed == null ? 1 : -1;
+				return string.Compare(fa.IFeed.Name, fb.IFeed.Name);
+			});
+			node.Nodes.Clear();
+			node.Nodes.AddRange(children);
+			// The folder's own collections take the same order, so that it is saved.
+			if(favoriteNode != null)
+			{
+				favoriteNode.FavoriteCategory.Categorys.Clear();
+				foreach(FavoriteTreeNode child in children)
+					favoriteNode.FavoriteCategory.Categorys.Add(child.FavoriteCategory);
+				return;
+			}
+			feedNode.FeedCategory.Feeds.Clear();
+			feedNode.FeedCategory.FeedCategorys.Clear();
+			foreach(FeedTreeNode child in children)
+				if(child.Feed != null)
+					feedNode.FeedCategory.Feeds.Add(child.Feed);
+				else
+					feedNode.FeedCategory.FeedCategorys.Add(child.FeedCategory);
 		}
 
 		private void timerTaskbarNotifier_Tick(object sender, System.EventArgs e)

@@ -10,8 +10,8 @@ using Xunit;
 namespace BlogReader.Tests
 {
 	/// <summary>
-	/// Jobs 8, 12, 15, 16, 17 and 18: managing subscriptions, net search, import and export,
-	/// options, about box, tray and exit.
+	/// Jobs 8, 12, 15, 16, 17, 18 and 20: managing subscriptions, net search, import and export,
+	/// options, about box, tray and exit, sorting a folder by name.
 	/// </summary>
 	public class AppJobTests
 	{
@@ -100,6 +100,53 @@ namespace BlogReader.Tests
 				Assert.Empty(root.Nodes);
 				Assert.Equal("订阅的全部Blogs(0/0)", root.Text);
 				Assert.DoesNotContain(files, File.Exists);
+				Harness.Exit(form);
+			});
+		}
+
+		[Fact]
+		public void SortByNamePutsFeedsThenFoldersAndFavoriteFoldersInNameOrderAndKeepsIt()
+		{
+			Harness.Ui(() =>
+			{
+				Harness.NewWorkDir();
+				frmMain form = Harness.StartMain();
+				var tree = Harness.Get<TreeView>(form, "treeView");
+				TreeNode root = tree.Nodes[0], favorites = tree.Nodes[1];
+				AddFolder(form, tree, root, "Zeta");
+				tree.SelectedNode = root;
+				foreach (string feed in new[] { "rss20.xml", "atom03.xml", "rss10.rdf" })
+					Harness.Subscribe(form, Harness.Url(feed));
+				AddFolder(form, tree, root, "Alpha");
+				foreach (string name in new[] { "Y", "X" })
+				{
+					tree.SelectedNode = favorites;
+					Click(form, "tvmuiAddCategory_Click");
+					Harness.TypeLabel(tree, tree.SelectedNode, name);
+				}
+				string[] feeds = { "Sample Atom Notes", "Sample RDF Journal", "Sample Weblog" };
+				string[] folders = { "Alpha", "Zeta" };
+
+				foreach (TreeNode folder in new[] { root, favorites })
+				{
+					tree.SelectedNode = folder;
+					Harness.Get<MenuItem>(form, "tvmuiSortByName").PerformClick();
+				}
+				void InNameOrder()
+				{
+					var category = ((FeedTreeNode)tree.Nodes[0]).FeedCategory;
+					Assert.Equal(feeds.Concat(folders), tree.Nodes[0].Nodes.Cast<FeedTreeNode>().Select(n => n.IFeed.Name));
+					Assert.Equal(feeds, category.Feeds.Cast<Feed>().Select(f => f.Name));
+					Assert.Equal(folders, category.FeedCategorys.Cast<FeedCategory>().Select(c => c.Name));
+					Assert.Equal(new[] { "X", "Y" }, Texts(tree.Nodes[1]));
+					Assert.Equal(new[] { "X", "Y" }, ((FavoriteTreeNode)tree.Nodes[1]).FavoriteCategory.Categorys.Cast<FavoriteCategory>().Select(c => c.Name));
+				}
+				InNameOrder();
+				Harness.Exit(form);
+
+				form = Harness.StartMain();
+				tree = Harness.Get<TreeView>(form, "treeView");
+				InNameOrder();
 				Harness.Exit(form);
 			});
 		}
