@@ -76,7 +76,8 @@ intptr_t SendMessage(void *hWnd, int msg, intptr_t wParam, void *lParam)
         || (items = invoke("System.Windows.Forms.ListView:get_Items()", listView, NULL)) == NULL
         || (row = invoke("System.Windows.Forms.ListView/ListViewItemCollection:get_Item(int)", items, index)) == NULL)
         return 0;
-    /* Mono lays a row out again only on EndUpdate, so the new indent is drawn at once. */
+    /* Mono lays the rows out again on EndUpdate, not when IndentCount changes: the pair makes
+       the new indent show at once. */
     invoke("System.Windows.Forms.ListView:BeginUpdate()", listView, NULL);
     invoke("System.Windows.Forms.ListViewItem:set_IndentCount(int)", row, indent);
     invoke("System.Windows.Forms.ListView:EndUpdate()", listView, NULL);
