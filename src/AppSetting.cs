@@ -80,7 +80,7 @@ namespace BlogReader
 				{
 					_BlogReader.NetSearch = (NetSearch)System.Enum.Parse(typeof(NetSearch), iterator.Current.Value.Trim());
 				}
-				catch (FormatException) { }
+				catch (ArgumentException) { }
 			}
 			iterator = navigator.Select("/blogReader/Proxy");
 			if (iterator.MoveNext())
@@ -88,7 +88,9 @@ namespace BlogReader
 				XPathNodeIterator iteratorTemp = iterator.Current.Select("Address");
 				if (iteratorTemp.MoveNext()) _BlogReader.Proxy.Address = iteratorTemp.Current.Value.Trim();
 				iteratorTemp = iterator.Current.Select("Port");
-				if (iteratorTemp.MoveNext()) _BlogReader.Proxy.Port = Int32.Parse(iteratorTemp.Current.Value.Trim());
+				if (iteratorTemp.MoveNext())
+					try { _BlogReader.Proxy.Port = Int32.Parse(iteratorTemp.Current.Value.Trim()); }
+					catch (FormatException) { }
 				iteratorTemp = iterator.Current.Select("UserName");
 				if (iteratorTemp.MoveNext()) _BlogReader.Proxy.UserName = iteratorTemp.Current.Value.Trim();
 				iteratorTemp = iterator.Current.Select("Password");
@@ -129,9 +131,8 @@ namespace BlogReader
 		public static void SaveSetting()
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(blogReader));
-			TextWriter writer = new StreamWriter("setting.xml");
-			serializer.Serialize(writer,_BlogReader);
-			writer.Close();
+			using (TextWriter writer = new StreamWriter("setting.xml"))
+				serializer.Serialize(writer,_BlogReader);
 		}
 
 		#endregion 配置文件方法部分

@@ -32,6 +32,7 @@ namespace BlogReader
 		private ManualResetEvent _ManualResetEvent = new ManualResetEvent(false);
 		private Stream _WebStream;
 		private RequestState requestState = null;
+		private Exception _Error = null;
 		
 		public bool IsModified = true;
 
@@ -59,9 +60,11 @@ namespace BlogReader
 				IAsyncResult result  = webRequest.BeginGetResponse(new AsyncCallback(RespCallback),requestState);
 				ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle,new WaitOrTimerCallback(TimeoutCallback),webRequest,_DefaultTimeout,true);
 				_ManualResetEvent.WaitOne();
+				// No response: the request failed or timed out.
+				if (requestState.webResponse == null) throw _Error != null ? _Error : new WebException("操作已超时。", WebExceptionStatus.Timeout);
 				if (requestState.webResponse.StatusDescription.Equals("Not Modified")) IsModified = false;
-				requestState.webResponse.Close();
 				encoding = requestState.webResponse.ContentEncoding;
+				requestState.webResponse.Close();
 				_WebStream = requestState.streamRequest;
 			}
 			catch(Exception)
@@ -167,9 +170,14 @@ namespace BlogReader
 				myRequestState.streamResponse = responseStream;
 				IAsyncResult asynchronousInputRead = responseStream.BeginRead(myRequestState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
 			}
-			catch (WebException)
+			catch (Exception e)
 			{   
+				_Error = e;
 				FinalizeWebRequest(requestState);
+				// A 304 can come as an error that carries the Not Modified response.
+				WebException we = e as WebException;
+				if (we != null && we.Response is HttpWebResponse && ((HttpWebResponse)we.Response).StatusCode == HttpStatusCode.NotModified)
+					requestState.webResponse = (HttpWebResponse)we.Response;
 				// Signal waiting thread
 				_ManualResetEvent.Set();
 			}
@@ -197,9 +205,11 @@ namespace BlogReader
 				}
 
 			}
-			catch (WebException)
+			catch (Exception e)
 			{   
+				_Error = e;
 				FinalizeWebRequest(requestState);
+				_ManualResetEvent.Set();
 			}
 		}
 	}

@@ -120,8 +120,8 @@ namespace BlogReader
 			if (IsChanged)
 			{
 				_IsOperating = true;
-				SaveAs(_Feed);
 				IsChanged = false;
+				SaveAs(_Feed);
 				_IsOperating = false;
 			}
 
@@ -152,7 +152,8 @@ namespace BlogReader
 				binFormat.Serialize(stream, _StoreTable);
 	
 			}
-			catch(Exception){	}
+			// A failed save leaves the channel changed, so that the next save writes it again.
+			catch(Exception){ IsChanged = true; }
 			finally
 			{
 				if(stream != null)
@@ -391,8 +392,9 @@ namespace BlogReader
 			}
 
 			Iterator = xPathNavigator.Select("/rss/channel/ttl");
-			if (Iterator.MoveNext())
-				_RefreshRate = Int32.Parse(Iterator.Current.Value);
+			int ttl;
+			if (Iterator.MoveNext() && Int32.TryParse(Iterator.Current.Value, out ttl))
+				_RefreshRate = ttl;
 
 
 			XmlNodeList items = doc.SelectNodes("/rss/channel/item");

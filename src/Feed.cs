@@ -206,7 +206,9 @@ namespace BlogReader
 
 			int pos_q = ret.LastIndexOf("?");
 			int pos_d = ret.LastIndexOf(".");
-			if (pos_d > 0)
+			// Only a dot in the last path segment starts an extension; a dot of the host or of a
+			// folder stays, so that feeds of one host get their own names.
+			if (pos_d > 0 && pos_d > ret.LastIndexOf('-', pos_q > 0 ? pos_q : ret.Length - 1))
 				if (pos_q > 0 && pos_d < pos_q)
 					ret = ret.Remove(pos_d, pos_q - pos_d);
 				else

@@ -32,7 +32,6 @@ namespace BlogReader
 		public void Invoke(string Url)
 		{
 			this._Url=Url;
-			this._Channel=new Channel();
 			if(_IsRunning)
 			{
 				try
@@ -53,6 +52,7 @@ namespace BlogReader
 
 		private void StartThread()
 		{
+			this._Channel=new Channel();
 			this._thread=new Thread(new ThreadStart(this.Parse));
 			this._thread.IsBackground=true;
 			this._thread.Priority=ThreadPriority.BelowNormal;
@@ -73,8 +73,7 @@ namespace BlogReader
 			if (timedOut)
 			{
 				this._thread.Abort();
-				// _IsRunning stays true after a successful parse, so a timeout that races a
-				// finished fetch can still add the timeout item.
+				// Parse clears _IsRunning before Got, so only a fetch still running gets the timeout item.
 				if(_IsRunning)
 				{
 					lock(this._Channel)
@@ -96,8 +95,8 @@ namespace BlogReader
 			if(!this._Channel.InvokeParse(this._Url,ref ErrorMessage))
 			{
 				AddItemForGetChannel(ErrorMessage);
-				_IsRunning=false;
 			}
+			_IsRunning=false;
 			//无论成功与否，总是调用事件
 			Got(this,new ChannelEventArgs(this._Channel,this._Channel.Items.Count));
 			autoResetEvent.Set();

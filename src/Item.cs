@@ -323,7 +323,7 @@ namespace BlogReader
 
 					it2=xPathNavigator.SelectChildren("comments","http://purl.org/rss/1.0/modules/slash/");
 					if (it2.MoveNext())
-						_NumComments=int.Parse(it2.Current.Value);
+						int.TryParse(it2.Current.Value,out _NumComments);
 					it2=xPathNavigator.SelectChildren("commentRss","http://wellformedweb.org/CommentAPI/");
 					if (it2.MoveNext())
 						_CommentRss=it2.Current.Value.Trim();
@@ -460,6 +460,10 @@ namespace BlogReader
 					);
 
 
+				// Comments not yet loaded count as unread.
+				int unreadComments=_NumComments;
+				foreach(CommentItem commentItem in _CommentItems)
+					if(commentItem.IsReaded) unreadComments--;
 				if(_Author .Length>0)
 				{
 
@@ -473,7 +477,7 @@ namespace BlogReader
 						"\" class=\"black\">回应 "+
 						_NumComments+
 						"</a>, 未读 "+
-						NumComments+
+						unreadComments+
 						"&nbsp;\r\n"+
 						"		</td>"
 						);
@@ -787,9 +791,13 @@ namespace BlogReader
 						// expand the storing table if not enough
 						if(_Channel.StoreTable.Count==emptyPos)
 							_Channel.StoreTable.Add(_Channel.StoreTable.Count+1);
+						desStream.Position=emptyPos*1024;
 					}
 					desStream.Write(des,i*1024,_DesZipedLength-i*1024);
 					desStream.Flush();
+					// A stream opened here is closed here; the channel's own stays open.
+					if(desStream!=_Channel.desStream)
+						desStream.Close();
 
 					// Modify the links
 					int temPos=emptyPos;
@@ -834,6 +842,7 @@ namespace BlogReader
 					desStream.Read(des,i*1024,1024);
 					emptyPos=_Channel.StoreTable[emptyPos];
 				}
+				desStream.Position=emptyPos*1024;
 				desStream.Read(des,i*1024,_DesZipedLength-i*1024);
 			
 				// decompress the description
@@ -877,10 +886,11 @@ namespace BlogReader
 				_threadComment.IsBackground=true;
 				_threadComment.Priority=System.Threading.ThreadPriority.BelowNormal;
 				_threadComment.Name=Title; 
-				_threadComment.Start();
 				_IsParsingComment=true;
 				_autoResetEvent= new System.Threading.AutoResetEvent(false);
 				System.Threading.ThreadPool.RegisterWaitForSingleObject(_autoResetEvent,new System.Threading.WaitOrTimerCallback(TimeoutCallback),_threadComment,AppSetting.ThreadTimeOut,true);
+				// Started last, so that a fetch that fails at once finds the flag and the event set.
+				_threadComment.Start();
 			}
 		}
 
@@ -953,11 +963,11 @@ namespace BlogReader
 		/// <returns></returns>
 		public System.Net.HttpStatusCode PostCommentViaCommentAPI(string url,string link,string author,string title,string desciption) 
 		{ 
-			string msg="<item><dc:creator>"+author
-				+"</dc:creator><title>"+title
-				+"</title><link>"+link+"</link><pubDate>"
-				+DateTime.Now.ToString("r",System.Globalization.DateTimeFormatInfo.InvariantInfo)+"</pubDate><guid>"+link
-				+"</guid><description>"+desciption+"</description></item>";
+			string msg="<item><dc:creator>"+System.Security.SecurityElement.Escape(author)
+				+"</dc:creator><title>"+System.Security.SecurityElement.Escape(title)
+				+"</title><link>"+System.Security.SecurityElement.Escape(link)+"</link><pubDate>"
+				+DateTime.Now.ToString("r",System.Globalization.DateTimeFormatInfo.InvariantInfo)+"</pubDate><guid>"+System.Security.SecurityElement.Escape(link)
+				+"</guid><description>"+System.Security.SecurityElement.Escape(desciption)+"</description></item>";
 			Encoding ed=Encoding.UTF8;
 			Encoding es=Encoding.Unicode;
 			byte[] msgbyt=Encoding.Convert(es,ed,es.GetBytes(msg));

@@ -177,7 +177,7 @@ namespace BlogReader
             public IntPtr pszText;     // text
             public int cchTextMax;  // size of text
             public int iImage;
-            public int lParam;      // app value
+            public IntPtr lParam;   // app value (LPARAM, pointer-sized)
             public int iIndent;
             
         }

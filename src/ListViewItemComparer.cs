@@ -53,6 +53,9 @@ namespace BlogReader
         [DllImport("user32", EntryPoint = "SendMessage")]
         internal static extern IntPtr SendMessage3(IntPtr Handle, int msg, IntPtr wParam, IntPtr lParam);
 
+        [DllImport("gdi32")]
+        internal static extern bool DeleteObject(IntPtr hObject);
+
         private System.Drawing.Bitmap GetBitmap(SortOrder sortOrder)
         {
             //Make Images
@@ -88,8 +91,8 @@ namespace BlogReader
 
         /// <summary>
         /// Marks the sorted column header with an arrow bitmap and gives the other headers a blank
-        /// bitmap. Each GetHbitmap creates a GDI bitmap, and the string from StringToHGlobalAuto is
-        /// never freed here.
+        /// bitmap. The GDI bitmap a header had before is deleted once it is replaced, and each text
+        /// string is freed once the next one replaces it or the loop ends.
         /// </summary>
         public void RefreshSortMarks(ListView listView)
         {
@@ -113,6 +116,8 @@ namespace BlogReader
                 {
                     if (SendMessage2(hHeader, mMsgGetItemW, (IntPtr)i, hdi).ToInt32() > 0)
                     {
+                        IntPtr oldBitmap = hdi.hbm;
+                        Marshal.FreeHGlobal(hdi.pszText);
                         hdi.pszText = Marshal.StringToHGlobalAuto(listView.Columns[i].Text);
                         hdi.mask = mMsgHDIBITMAP | mMsgHDITEMBitmapFormat | mMsgHDITEMFormat;
                         if (i == _ColumnIndex)
@@ -122,24 +127,26 @@ namespace BlogReader
                             hdi.fmt |= 0x7000;
                             if (_SortOrder == SortOrder.Ascending)
                             {
-                                hdi.hbm = GetBitmap(_SortOrder).GetHbitmap();
+                                using (System.Drawing.Bitmap bitmap = GetBitmap(_SortOrder)) hdi.hbm = bitmap.GetHbitmap();
                             }
                             else if (_SortOrder == SortOrder.Descending)
                             {
-                                hdi.hbm = GetBitmap(_SortOrder).GetHbitmap();
+                                using (System.Drawing.Bitmap bitmap = GetBitmap(_SortOrder)) hdi.hbm = bitmap.GetHbitmap();
                             }
 
                         }
                         else
                         {
-                            hdi.hbm = GetBitmap(SortOrder.None).GetHbitmap();
+                            using (System.Drawing.Bitmap bitmap = GetBitmap(SortOrder.None)) hdi.hbm = bitmap.GetHbitmap();
                             hdi.fmt |= 0x4000;
                         }
 
 
                         SendMessage2(hHeader, mMsgSetItemW, (IntPtr)i, hdi);
+                        if (oldBitmap != IntPtr.Zero && oldBitmap != hdi.hbm) DeleteObject(oldBitmap);
                     }
                 }
+                Marshal.FreeHGlobal(hdi.pszText);
             }
         }
         #region IComparer interface implementation
@@ -163,9 +170,7 @@ namespace BlogReader
                     else
                     {
                         int i = DateTime.Compare(((LVIItem)Item1).IItem.PubDate, ((LVIItem)Item2).IItem.PubDate);
-                        // Never returns 0, so equal keys compare as unequal in descending order
-                        // and the order of ties is not stable.
-                        return i >= 0 ? -1 : 1;
+                        return -i;
                     }
                 //Default case for lather column
                 case 0:
@@ -179,7 +184,7 @@ namespace BlogReader
                     {
                         int i = String.Compare(((ListViewItem)Item1).SubItems[_ColumnIndex].Text,
                                                ((ListViewItem)Item2).SubItems[_ColumnIndex].Text);
-                        return i >= 0 ? -1 : 1;
+                        return -i;
                     }
             }
         }

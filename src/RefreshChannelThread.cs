@@ -133,10 +133,12 @@ namespace BlogReader
                 }
             }
             _Channel.Save();
+            // Cleared before Ended, so that a timeout during Ended neither adds an error row nor
+            // raises Ended again.
+            _Channel.IsRefreshing = false;
             Ended(this, new ChannelEventArgs(_Channel, channel.Items.Count));
 
             channel = null;
-            _Channel.IsRefreshing = false;
             autoResetEvent.Set();
             return;
         } 

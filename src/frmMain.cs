@@ -1556,6 +1556,14 @@ namespace BlogReader
 
 		private void lvmuiDeleteAll_Click(object sender, System.EventArgs e)
 		{
+			// Favorites and search or filter results are not the shown channels: from the list
+			// menu, the rows on screen are deleted.
+			if(sender == lvmuiDeleteAll && (_IsApplySearch || treeView.SelectedNode is FavoriteTreeNode))
+			{
+				lvmuiSelectAll_Click(sender, e);
+				lvmuiDelete_Click(sender, e);
+				return;
+			}
 			foreach(Channel c in _ShowChannels)
 			{
 				c.Items.Clear();
@@ -1901,7 +1909,8 @@ namespace BlogReader
 				listView.BeginUpdate();
 				if(li.StateImageIndex == 1)
 				{
-					LVIItem lvi = listView.Items[li.Index + 1] as LVIItem;
+					// The last row may have no comment rows below it.
+					LVIItem lvi = li.Index < listView.Items.Count-1 ? listView.Items[li.Index + 1] as LVIItem : li;
 					while(lvi.Item == null)
 					{
 						lvi.Remove();
@@ -2030,8 +2039,12 @@ namespace BlogReader
 		{
 			ChannelEventArgs cea = e as ChannelEventArgs;
 			cea.Channel.Feed.LastRefresh = System.DateTime.Now;
-			_CurrentRefreshThreadCount--;
-			if(_CurrentRefreshThreadCount < 0)_CurrentRefreshThreadCount=0;
+			// Under the lock the timer takes when it starts a thread.
+			lock(_RefreshChannelThreadsQueue)
+			{
+				_CurrentRefreshThreadCount--;
+				if(_CurrentRefreshThreadCount < 0)_CurrentRefreshThreadCount=0;
+			}
 			this.Invoke(new MethodInvoker(RefreshPanelThread));
 			if(cea.newItemCount==0)
 				cea.Channel.Feed.FeedTreeNode.ForeColor = Color.Red;
@@ -2643,7 +2656,9 @@ namespace BlogReader
 			sf.Filter = "Opml Xml文件(*.xml)|*.xml";
 			sf.FilterIndex = 1 ;
 			sf.RestoreDirectory = true ;
-			FeedTreeNode ftn = (FeedTreeNode)treeView.SelectedNode;
+			FeedTreeNode ftn = treeView.SelectedNode as FeedTreeNode;
+			if(ftn == null)
+				return;
 			if(ftn.Feed != null)
 				ftn=(FeedTreeNode)ftn.Parent;
 			if(sf.ShowDialog() == DialogResult.OK)
@@ -2767,7 +2782,8 @@ namespace BlogReader
         {
             this.progressBrowser.Minimum = 0;
             this.progressBrowser.Maximum = e.progressMax;
-            this.progressBrowser.Value = e.progress;
+            // -1 (page complete) or a value past the maximum is kept inside the bar's range.
+            this.progressBrowser.Value = Math.Max(0, Math.Min(e.progress, e.progressMax));
         }
 
         private void statusBar_LocationChanged(object sender, EventArgs e)

@@ -31,6 +31,10 @@ namespace BlogReader {
             if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }
+            if (disposing && (this._offScreenGraphics != null)) {
+                this._offScreenGraphics.Dispose();
+                this._offscreenBitmap.Dispose();
+            }
             base.Dispose(disposing);
         }
         private void InitializeComponent() {
@@ -96,9 +100,8 @@ namespace BlogReader {
                     return;
 
                 case TaskbarStates.Disappearing:
-                    // Shrinks from the top until the top edge reaches the work area bottom, then
-                    // closes.
-                    if (base.Top < this._WorkAreaRectangle.Bottom) {
+                    // Shrinks from the top until no more than one step is left, then closes.
+                    if (base.Height > this._IncrementDisappearing) {
                         base.SetBounds(base.Left, base.Top + this._IncrementDisappearing, base.Width, base.Height - this._IncrementDisappearing);
                         return;
                     }
@@ -193,12 +196,12 @@ namespace BlogReader {
                     base.Refresh();
                     return;
 
-                // Showing again while sliding out restores full size and restarts the visible
-                // period.
+                // Showing again while sliding out restores full size at the index's place and
+                // restarts the visible period.
                 case TaskbarStates.Disappearing:
                     this.timer.Stop();
                     this._TaskbarState = TaskbarStates.Visible;
-                    base.SetBounds(((this._WorkAreaRectangle.Right - this.BackgroundImage.Width) - 0x11), ((this._WorkAreaRectangle.Bottom - this.BackgroundImage.Height) - 1), this.BackgroundImage.Width, this.BackgroundImage.Height);
+                    base.SetBounds(((this._WorkAreaRectangle.Right - this.BackgroundImage.Width) - 2), ((this._WorkAreaRectangle.Bottom - ((this.BackgroundImage.Height + 4) * index)) - this.BackgroundImage.Height), this.BackgroundImage.Width, this.BackgroundImage.Height);
                     this.timer.Interval = this._VisibleInterval;
                     this.timer.Start();
                     base.Refresh();
@@ -231,7 +234,9 @@ namespace BlogReader {
         /// Titles come from the end of the list, on lines 14 pixels apart.
         /// </summary>
         private void DrawText(Graphics graphics) {
-            graphics.DrawString(this._Channel.Title, new Font("SimSun", 10.5f, FontStyle.Regular, GraphicsUnit.Point), new SolidBrush(Color.Purple), (float) 8f, (float) 8f);
+            using (Font titleFont = new Font("SimSun", 10.5f, FontStyle.Regular, GraphicsUnit.Point))
+            using (Brush titleBrush = new SolidBrush(Color.Purple))
+                graphics.DrawString(this._Channel.Title, titleFont, titleBrush, (float) 8f, (float) 8f);
             Font font = new Font("SimSun", 9f, FontStyle.Regular, GraphicsUnit.Point);
             Brush brush = new SolidBrush(Color.Black);
             graphics.DrawString(this._newItemCount.ToString() + "新增项", font, brush, (float) 240f, (float) 8f);
@@ -242,6 +247,8 @@ namespace BlogReader {
             if (this._newItemCount >= 3) {
                 graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 3].Title, font, brush, (float) 15f, (float) 0x3b);
             }
+            font.Dispose();
+            brush.Dispose();
         }
 
         public enum TaskbarStates {

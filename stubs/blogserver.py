@@ -15,7 +15,7 @@ In .xml/.rss/.rdf/.opml answers, http://127.0.0.1:8765 is rewritten to the real 
 
 Usage: python3 blogserver.py [--port 8765] [--root DIR]   (--port 0: any free port)
 """
-import argparse, email.utils, html, io, os, re, threading, time
+import argparse, email.utils, io, os, re, threading, time
 import xml.etree.ElementTree as ET
 from datetime import datetime, timezone
 from functools import partial
@@ -101,17 +101,10 @@ def search(root, query):
 def parse_comment(body):
     """Fields of a CommentAPI <item>; dc: is undeclared there, so wrap it with a declaration."""
     fields = ("creator", "title", "link", "pubDate", "guid", "description")
-    try:
-        wrap = ET.fromstring('<w xmlns:dc="%s">%s</w>' % (DC, body))
-        el = child(wrap, "item")
-        el = wrap if el is None else el
-        return {f: text(el, f) for f in fields}
-    except ET.ParseError:  # unescaped text in the fields: take them out textually
-        out = {}
-        for f in fields:
-            m = re.search(r"<(?:dc:)?%s>(.*?)</(?:dc:)?%s>" % (f, f), body, re.S)
-            out[f] = html.unescape(m.group(1)).strip() if m else ""
-        return out
+    wrap = ET.fromstring('<w xmlns:dc="%s">%s</w>' % (DC, body))
+    el = child(wrap, "item")
+    el = wrap if el is None else el
+    return {f: text(el, f) for f in fields}
 
 
 def append_comment(path, c):

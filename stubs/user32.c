@@ -16,7 +16,7 @@
 #define LVM_SETITEMA (0x1000 + 6)
 #define LVIF_INDENT 0x0010
 
-/* LVIItem.LVITEM, field for field. */
+/* The native LVITEM, up to iIndent (LVIItem.LVITEM mirrors it). */
 typedef struct {
     int mask;
     int iItem;
@@ -26,7 +26,7 @@ typedef struct {
     void *pszText;
     int cchTextMax;
     int iImage;
-    int lParam;
+    intptr_t lParam;
     int iIndent;
 } LVITEM;
 

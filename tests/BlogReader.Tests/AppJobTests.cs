@@ -214,6 +214,8 @@ namespace BlogReader.Tests
 				Menu(form, "btnRefresh");
 				Assert.True(Harness.Pump(() => folder.Text == "Sample feeds(5/5)", 20000), folder.Text);
 
+				tree.SelectedNode = tree.Nodes[1]; // favorites: nothing to export, no dialog
+				Menu(form, "muiFileExportOpml");
 				tree.SelectedNode = folder.Nodes[0]; // a feed: its folder is exported
 				Harness.WhenShown("DialogForm", f =>
 				{

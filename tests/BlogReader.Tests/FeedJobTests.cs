@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Xunit;
 
 namespace BlogReader.Tests
@@ -263,6 +264,17 @@ namespace BlogReader.Tests
 				Harness.Call(form, "listView_MouseDown", list, click);
 				Assert.Equal(3, list.Items.Count);
 				Assert.Equal("The old lighthouse", Row(form, 1).Text);
+
+				// The last row, whose comment feed turns out empty, folds again with no rows below it.
+				Serve("quiet-comments.xml", Rss("Quiet comments"));
+				Serve("quiet.xml", Rss("Quiet", RssItem("quiet", 1, "<slash:comments>1</slash:comments><wfw:commentRss>"
+					+ Harness.Url("quiet-comments.xml") + "</wfw:commentRss>")));
+				Harness.Go(form, Harness.Url("quiet.xml"));
+				click = new MouseEventArgs(MouseButtons.Left, 1, 5, Row(form, 0).Bounds.Y + 2, 0);
+				Harness.Call(form, "listView_MouseDown", list, click);
+				Assert.True(Harness.Pump(() => list.Items.Count == 1 && Row(form, 0).Item.NumComments == 0), "rows: " + list.Items.Count);
+				Harness.Call(form, "listView_MouseDown", list, click);
+				Assert.Equal((1, 0), (list.Items.Count, Row(form, 0).StateImageIndex));
 				Harness.Exit(form);
 			});
 		}
@@ -286,7 +298,7 @@ namespace BlogReader.Tests
 
 				Harness.Get<TextBox>(post, "txtAuthor").Text = "Zoe";
 				Harness.Get<TextBox>(post, "txtTitle").Text = "Re: talk";
-				Harness.Get<TextBox>(post, "txtComment").Text = "Nice talk.";
+				Harness.Get<TextBox>(post, "txtComment").Text = "Nice talk & <b>fish</b>.";
 				// The third post to one blog too: each answer gives its connection back.
 				for (int i = 0; i < 3; i++)
 				{
@@ -294,7 +306,8 @@ namespace BlogReader.Tests
 					Assert.StartsWith("发送成功", Harness.Get<Label>(post, "lblStatus").Text);
 				}
 				string comments = File.ReadAllText(Path.Combine(Harness.FeedsDir, "comments", "fj-" + id + ".xml"));
-				Assert.Contains("Nice talk.", comments);
+				XElement item = XElement.Parse(comments).Descendants("item").First();
+				Assert.Equal("Nice talk & <b>fish</b>.", (string)item.Element("description"));
 				Assert.Contains("Zoe", comments);
 
 				Harness.Get<TextBox>(post, "txtUrl").Text = Harness.Url("posts/1.html");

@@ -72,6 +72,13 @@ namespace BlogReader.Tests
 				form = Harness.StartMain();
 				Assert.Equal(new[] { kept }, Titles(form));
 				Assert.Equal("Sample Weblog(1/1)", Tree(form).Nodes[0].Nodes[0].Text);
+				Select(form, 0);
+				Click(form, "lvmuiFavorite");
+				Tree(form).SelectedNode = Tree(form).Nodes[1]; // favorites: their rows go, the feed's item stays
+				Click(form, "lvmuiDeleteAll");
+				Assert.Empty(Titles(form));
+				Assert.Equal("Sample Weblog(1/1)", Tree(form).Nodes[0].Nodes[0].Text);
+				Tree(form).SelectedNode = Tree(form).Nodes[0].Nodes[0];
 				Click(form, "lvmuiDeleteAll");
 				Assert.Empty(Titles(form));
 				Assert.Equal("Sample Weblog(0/0)", Tree(form).Nodes[0].Nodes[0].Text);

@@ -180,6 +180,29 @@ namespace BlogReader.Tests
 					Assert.Equal("Error", got.Items[0].Link);
 					Assert.StartsWith("读Url错误", got.Items[0].Title);
 				}
+				// The server's own reason is shown, and a connection reset in the body ends the fetch
+				// at once, not at the thread's timeout.
+				Assert.Contains("404", got.Items[0].Title);
+				var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+				listener.Start();
+				new Thread(() =>
+				{
+					var socket = listener.AcceptSocket();
+					socket.Receive(new byte[4096]);
+					socket.Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100000\r\n\r\n<rss version=\"2.0\">"));
+					Thread.Sleep(300);
+					socket.LingerState = new System.Net.Sockets.LingerOption(true, 0);
+					socket.Close();
+				}) { IsBackground = true }.Start();
+				got = null;
+				AppSetting.Proxy.Port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+				thread.Invoke("http://127.0.0.1:" + AppSetting.Proxy.Port + "/reset.xml");
+				bool ended = Harness.Pump(() => got != null, 10000);
+				listener.Stop();
+				Harness.Url("");
+				Assert.True(ended, "a reset connection hangs the fetch");
+				Assert.Equal("Error", got.Items[0].Link);
+				Assert.DoesNotContain("超时", got.Items[0].Title);
 				var doc = new XmlDocument();
 				doc.Load(Path.Combine(Harness.FeedsDir, "feeds.opml"));
 				string error = "";
@@ -222,6 +245,27 @@ namespace BlogReader.Tests
 					Assert.Equal(6, channel.Items[1].Group);
 					Assert.Equal(int.MaxValue, channel.Items[0].Group);
 					Assert.Equal(2, feed.UnreadCount);
+				}
+			});
+		}
+
+		[Fact]
+		public void EachFeedOfAHostHasItsOwnCacheAndAFailedSaveIsWrittenLater()
+		{
+			Harness.Ui(() =>
+			{
+				Harness.NewWorkDir();
+				Channel channel = Parse(Rss(It("http://h/1", 1, "one")));
+				using (Form form = Shown())
+				{
+					Feed feed = FeedIn(form, channel, "http://blog.h.net/feeds/a");
+					Assert.NotEqual(feed.FileName, new Feed(new FeedCategory("x"), new Channel(), "http://blog.h.net/feeds/b").FileName);
+					Directory.CreateDirectory(feed.FileName); // the cache file can't be written
+					channel.IsChanged = true;
+					channel.Save();
+					Directory.Delete(feed.FileName);
+					channel.Save();
+					Assert.Equal(new[] { "one" }, Titles(new Channel(feed)));
 				}
 			});
 		}
@@ -467,8 +511,13 @@ namespace BlogReader.Tests
 				set(new object[] { 8, 120000, 5, NetSearch.FeedSter, "x", 1, 250, 200, 250 });
 				var doc = new XmlDocument();
 				doc.Load("setting.xml");
-				typeof(AppSetting).GetMethod("ParseSetting", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { doc });
+				MethodInfo parse = typeof(AppSetting).GetMethod("ParseSetting", BindingFlags.NonPublic | BindingFlags.Static);
+				parse.Invoke(null, new object[] { doc });
 				Assert.Equal(saved, now());
+				// An unknown search site or a port that is no number is skipped, and the rest is read.
+				doc.LoadXml("<blogReader><NetSearch>Gone</NetSearch><Proxy><Address>p</Address><Port>x</Port></Proxy><propertyGridHeight>77</propertyGridHeight></blogReader>");
+				parse.Invoke(null, new object[] { doc });
+				Assert.Equal((NetSearch.BlogDigger, 3128, 77), (AppSetting.NetSearch, AppSetting.Proxy.Port, AppSetting.propertyGridHeight));
 			}
 			finally
 			{
