@@ -150,6 +150,8 @@ namespace BlogReader.Tests
 				string link = Harness.Url("posts/3.html");
 				var browser = Harness.Get<AxSHDocVw.AxWebBrowser>(form, "axWebBrowser");
 				Assert.True(Harness.Pump(() => browser.LocationURL == link), "shown: " + browser.LocationURL);
+				// A browser reports -1 when the page is complete: the progress bar stays in its range.
+				Harness.Call(form, "axWebBrowser_ProgressChange", browser, new AxSHDocVw.DWebBrowserEvents2_ProgressChangeEvent(-1, 100));
 
 				Harness.Call(form, "lvmuiOpenNewWindow_Click", null, EventArgs.Empty);
 				Form window = null;
