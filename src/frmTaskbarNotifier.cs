@@ -39,14 +39,14 @@ namespace BlogReader {
         }
         private void InitializeComponent() {
             this.components = new Container();
-            ResourceManager manager1 = new ResourceManager(typeof(frmTaskbarNotifier));
+            ResourceManager resources = new ResourceManager(typeof(frmTaskbarNotifier));
             this.timer = new Timer(this.components);
             this.timer.Enabled = true;
             this.timer.Interval = 200;
             this.timer.Tick += new EventHandler(this.timer_Tick);
             this.AutoScaleBaseSize = new Size(6, 14);
-            this.BackgroundImage = (Image) manager1.GetObject("$this.BackgroundImage");
-            base.ClientSize = new Size(0x124, 0x49);
+            this.BackgroundImage = (Image) resources.GetObject("$this.BackgroundImage");
+            base.ClientSize = new Size(292, 73);
             base.Name = "frmTaskbarNotifier";
             base.ShowInTaskbar = false;
             this.Text = "frmTaskbarNotifier";
@@ -149,27 +149,27 @@ namespace BlogReader {
             // Minimum step time in milliseconds. The default 500 ms becomes min(500/35, height) =
             // 14 steps of 35 ms each; a 73-pixel image rises 5 pixels per step. Capping steps at
             // the height keeps the increment at least 1 pixel.
-            int num = 0x23;
+            int minInterval = 35;
             this._WorkAreaRectangle = Screen.GetWorkingArea(this._WorkAreaRectangle);
             this._VisibleInterval = TimeToVisible;
             Graphics graphics = base.CreateGraphics();
             graphics.Dispose();
-            if (TimeToAppearing > num) {
-                int num2 = Math.Min((int)(TimeToAppearing / num), this.BackgroundImage.Height);
-                this._AppearingInterval = TimeToAppearing / num2;
-                this._IncrementAppearing = this.BackgroundImage.Height / num2;
+            if (TimeToAppearing > minInterval) {
+                int appearingSteps = Math.Min(TimeToAppearing / minInterval, this.BackgroundImage.Height);
+                this._AppearingInterval = TimeToAppearing / appearingSteps;
+                this._IncrementAppearing = this.BackgroundImage.Height / appearingSteps;
             }
             else {
-                this._AppearingInterval = num;
+                this._AppearingInterval = minInterval;
                 this._IncrementAppearing = this.BackgroundImage.Height;
             }
-            if (TimeToDisappearing > num) {
-                int num3 = Math.Min((int)(TimeToDisappearing / num), this.BackgroundImage.Height);
-                this._DisappearingInterval = TimeToDisappearing / num3;
-                this._IncrementDisappearing = this.BackgroundImage.Height / num3;
+            if (TimeToDisappearing > minInterval) {
+                int disappearingSteps = Math.Min(TimeToDisappearing / minInterval, this.BackgroundImage.Height);
+                this._DisappearingInterval = TimeToDisappearing / disappearingSteps;
+                this._IncrementDisappearing = this.BackgroundImage.Height / disappearingSteps;
             }
             else {
-                this._DisappearingInterval = num;
+                this._DisappearingInterval = minInterval;
                 this._IncrementDisappearing = this.BackgroundImage.Height;
             }
             switch (this._TaskbarState) {
@@ -210,7 +210,7 @@ namespace BlogReader {
         }
         public void Show(int index) {
             // 500 ms in, 3000 ms visible, 500 ms out.
-            this.Show(index, 500, 0xbb8, 500);
+            this.Show(index, 500, 3000, 500);
         }
 
         protected override void OnPaintBackground(PaintEventArgs pea) {
@@ -236,16 +236,16 @@ namespace BlogReader {
         private void DrawText(Graphics graphics) {
             using (Font titleFont = new Font("SimSun", 10.5f, FontStyle.Regular, GraphicsUnit.Point))
             using (Brush titleBrush = new SolidBrush(Color.Purple))
-                graphics.DrawString(this._Channel.Title, titleFont, titleBrush, (float) 8f, (float) 8f);
+                graphics.DrawString(this._Channel.Title, titleFont, titleBrush, 8f, 8f);
             Font font = new Font("SimSun", 9f, FontStyle.Regular, GraphicsUnit.Point);
             Brush brush = new SolidBrush(Color.Black);
-            graphics.DrawString(this._newItemCount.ToString() + "新增项", font, brush, (float) 240f, (float) 8f);
-            graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 1].Title, font, brush, (float) 15f, (float) 0x1f);
+            graphics.DrawString(this._newItemCount.ToString() + "新增项", font, brush, 240f, 8f);
+            graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 1].Title, font, brush, 15f, 31f);
             if (this._newItemCount >= 2) {
-                graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 2].Title, font, brush, (float) 15f, (float) 0x2d);
+                graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 2].Title, font, brush, 15f, 45f);
             }
             if (this._newItemCount >= 3) {
-                graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 3].Title, font, brush, (float) 15f, (float) 0x3b);
+                graphics.DrawString(this._Channel.Items[this._Channel.Items.Count - 3].Title, font, brush, 15f, 59f);
             }
             font.Dispose();
             brush.Dispose();
