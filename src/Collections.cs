@@ -32,33 +32,20 @@ namespace BlogReader
 			// CollectionBase rejects null with ArgumentNullException, so null can never be stored.
 			// The return is the zero-based slot, equal to the old Count; for example, adding to a
 			// list of 3 returns 3.
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(Item[] value)
 		{
-			try 
+			// A null or empty array adds nothing and does not throw.
+			if (value != null && value.Length > 0)
 			{
-				// A null or empty array adds nothing and does not throw.
-				if (((value != null) && (value.Length > 0)))
+				for (int i = 0; i < value.Length; i++)
 				{
-					System.Int32 length = value.Length;
-
- Item x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						// If an element is null, Add throws partway through and the elements
-						// before it stay added. For example, with a null at index 2, items 0 and 1
-						// remain in the list.
-						x = value[i];
-						this.Add(x);
-					}
-
+					// If an element is null, Add throws partway through and the elements
+					// before it stay added. For example, with a null at index 2, items 0 and 1
+					// remain in the list.
+					this.Add(value[i]);
 				}
-
-			}
-			finally 
-			{
 			}
 		}
 		/// <summary>
@@ -70,7 +57,7 @@ namespace BlogReader
 		/// The array must have room from index onward for Count elements, or the copy throws; index
 		/// itself must be non-negative.
 		/// </summary>
-		public void CopyTo(Item[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(Item[] array, int index) => base.List.CopyTo(array, index);
 		/// <summary>
 		/// Returns the first match by Equals, or -1. Duplicates are allowed, so later copies are
 		/// not reported.
@@ -103,35 +90,20 @@ namespace BlogReader
 
 		public int Add(CommentItem value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(CommentItem[] value)
 		{
-			try 
+			// A null or empty array is a no-op; a null element stops the copy after the
+			// earlier ones were added.
+			if (value != null && value.Length > 0)
 			{
-				// A null or empty array is a no-op; a null element stops the copy after the
-				// earlier ones were added.
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- CommentItem x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(CommentItem value) => base.List.Contains(value);
-		public void CopyTo(CommentItem[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(CommentItem[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(CommentItem value) => base.List.IndexOf(value);
 		public void Insert(int index, CommentItem value) => base.List.Insert(index, value);
 		/// <summary>
@@ -155,33 +127,18 @@ namespace BlogReader
 
 		public int Add(Channel value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(Channel[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- Channel x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(Channel value) => base.List.Contains(value);
-		public void CopyTo(Channel[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(Channel[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(Channel value) => base.List.IndexOf(value);
 		public void Insert(int index, Channel value) => base.List.Insert(index, value);
 		/// <summary>
@@ -205,33 +162,18 @@ namespace BlogReader
 
 		public int Add(System.Threading.Thread value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(System.Threading.Thread[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- System.Threading.Thread x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(System.Threading.Thread value) => base.List.Contains(value);
-		public void CopyTo(System.Threading.Thread[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(System.Threading.Thread[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(System.Threading.Thread value) => base.List.IndexOf(value);
 		public void Insert(int index, System.Threading.Thread value) => base.List.Insert(index, value);
 		/// <summary>
@@ -255,33 +197,18 @@ namespace BlogReader
 
 		public int Add(Feed value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(Feed[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- Feed x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(Feed value) => base.List.Contains(value);
-		public void CopyTo(Feed[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(Feed[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(Feed value) => base.List.IndexOf(value);
 		public void Insert(int index, Feed value) => base.List.Insert(index, value);
 		/// <summary>
@@ -305,33 +232,18 @@ namespace BlogReader
 
 		public int Add(FeedCategory value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(FeedCategory[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- FeedCategory x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(FeedCategory value) => base.List.Contains(value);
-		public void CopyTo(FeedCategory[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(FeedCategory[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(FeedCategory value) => base.List.IndexOf(value);
 		public void Insert(int index, FeedCategory value) => base.List.Insert(index, value);
 		public void Remove(FeedCategory value) => base.List.Remove(value);
@@ -352,33 +264,18 @@ namespace BlogReader
 
 		public int Add(RefreshChannelThread value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(RefreshChannelThread[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- RefreshChannelThread x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(RefreshChannelThread value) => base.List.Contains(value);
-		public void CopyTo(RefreshChannelThread[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(RefreshChannelThread[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(RefreshChannelThread value) => base.List.IndexOf(value);
 		public void Insert(int index, RefreshChannelThread value) => base.List.Insert(index, value);
 		public void Remove(RefreshChannelThread value) => base.List.Remove(value);
@@ -398,33 +295,18 @@ namespace BlogReader
 
 		public int Add(ChannelEventArgs value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(ChannelEventArgs[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- ChannelEventArgs x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(ChannelEventArgs value) => base.List.Contains(value);
-		public void CopyTo(ChannelEventArgs[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(ChannelEventArgs[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(ChannelEventArgs value) => base.List.IndexOf(value);
 		public void Insert(int index, ChannelEventArgs value) => base.List.Insert(index, value);
 		public void Remove(ChannelEventArgs value) => base.List.Remove(value);
@@ -445,33 +327,18 @@ namespace BlogReader
 
 		public int Add(FavoriteItem value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(FavoriteItem[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- FavoriteItem x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(FavoriteItem value) => base.List.Contains(value);
-		public void CopyTo(FavoriteItem[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(FavoriteItem[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(FavoriteItem value) => base.List.IndexOf(value);
 		public void Insert(int index, FavoriteItem value) => base.List.Insert(index, value);
 		public void Remove(FavoriteItem value) => base.List.Remove(value);
@@ -492,33 +359,18 @@ namespace BlogReader
 
 		public int Add(FavoriteCategory value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(FavoriteCategory[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- FavoriteCategory x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		public bool Contains(FavoriteCategory value) => base.List.Contains(value);
-		public void CopyTo(FavoriteCategory[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(FavoriteCategory[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(FavoriteCategory value) => base.List.IndexOf(value);
 		public void Insert(int index, FavoriteCategory value) => base.List.Insert(index, value);
 		public void Remove(FavoriteCategory value) => base.List.Remove(value);
@@ -539,36 +391,21 @@ namespace BlogReader
 
 		public int Add(System.Int32 value)
 		{
-			int position = base.List.Add(value);
-			return position;
+			return base.List.Add(value);
 		}
 		public void AddRange(System.Int32[] value)
 		{
-			try 
+			if (value != null && value.Length > 0)
 			{
-				if (((value != null) && (value.Length > 0)))
-				{
-					System.Int32 length = value.Length;
-
- System.Int32 x;
-					for (System.Int32 i = 0; (i < length); (i)++)
-					{
-						x = value[i];
-						this.Add(x);
-					}
-
-				}
-
-			}
-			finally 
-			{
+				for (int i = 0; i < value.Length; i++)
+					this.Add(value[i]);
 			}
 		}
 		/// <summary>
 		/// Boxed Int32 values compare by value, so Contains(5) finds any stored 5.
 		/// </summary>
 		public bool Contains(System.Int32 value) => base.List.Contains(value);
-		public void CopyTo(System.Int32[] array, int index) => ((System.Collections.ICollection)base.List).CopyTo(array, index);
+		public void CopyTo(System.Int32[] array, int index) => base.List.CopyTo(array, index);
 		public int IndexOf(System.Int32 value) => base.List.IndexOf(value);
 		/// <summary>
 		/// Shifts later values up by one. Inserting 9 at index 1 in [5, 7] gives [5, 9, 7].
