@@ -778,10 +778,10 @@ namespace BlogReader
 
 					//Write the Blocks repeately .
 
-					int num1=_DesZipedLength/1024;
+					int blockCount=_DesZipedLength/1024;
 				
 					int i;
-					for(i=0;i<num1;i++)
+					for(i=0;i<blockCount;i++)
 					{
 						desStream.Write(des,i*1024,1024);
 					
@@ -832,11 +832,11 @@ namespace BlogReader
 				if((desStream==null)||(!desStream.CanRead))
 					desStream=File.Open(_Channel.Feed.desFileName,FileMode.Open);
 			
-				int num1=_DesZipedLength/1024;
+				int blockCount=_DesZipedLength/1024;
 				int emptyPos=_StartPos;
 				desStream.Position=emptyPos*1024;
 				int i;
-				for(i=0;i<num1;i++)
+				for(i=0;i<blockCount;i++)
 				{
 					desStream.Position=emptyPos*1024;
 					desStream.Read(des,i*1024,1024);
@@ -1036,7 +1036,7 @@ namespace BlogReader
 		{
 			get
 			{
-				return ContactKeyWords('+');	
+				return ConcatKeyWords('+');	
 			}			
 		}		
 
@@ -1047,7 +1047,7 @@ namespace BlogReader
 		{
 			get
 			{
-				return ContactKeyWords(' ');
+				return ConcatKeyWords(' ');
 			}
 		}
 		
@@ -1056,7 +1056,7 @@ namespace BlogReader
 		/// </summary>
 		/// <param name="c"></param>
 		/// <returns></returns>
-		static private string ContactKeyWords(char c)
+		static private string ConcatKeyWords(char c)
 		{
 			string keys= string.Empty;
 			if (KeyWords != null)
