@@ -57,7 +57,7 @@ namespace BlogReader
 			_LastModified = new DateTime();
 			_MaxAge = 14;
 			_RefreshRate = 60;
-			_MaxItemCount = 2147483647;
+			_MaxItemCount = int.MaxValue;
 			_AlertNewItem = true;
 			_PurgeUnreadItem = true;
 			_AutoOpenLink = AutoOpenLinkEnum.NoDescription;
@@ -148,7 +148,7 @@ namespace BlogReader
 			{
 				// Compares by reference, so an equal but separate Feed instance is not matched.
 				// Returns null when no channel refers to this feed.
-				if ((object)channel.Feed == (object)this)
+				if (channel.Feed == this)
 					return channel;
 			}
 			return null;
@@ -164,7 +164,7 @@ namespace BlogReader
 		private DateTime _LastModified = new DateTime();
 		private int _MaxAge = 14;
 		private int _RefreshRate = 60;
-		private int _MaxItemCount = 2147483647;
+		private int _MaxItemCount = int.MaxValue;
 		private bool _AlertNewItem = true;
 		private bool _PurgeUnreadItem = true;
 		private AutoOpenLinkEnum _AutoOpenLink = AutoOpenLinkEnum.NoDescription;
@@ -328,7 +328,7 @@ namespace BlogReader
 					case 365: return "1年"; 
 					// int.MaxValue marks "no limit". It is shared with MaxItemCount and the manual
 					// refresh setting.
-					case 2147483647: return "不限"; 
+					case int.MaxValue: return "不限"; 
 					default: return "2周(默认)"; 
 				}
 			}
@@ -347,7 +347,7 @@ namespace BlogReader
                     case "8周": _MaxAge = 56; break;
                     case "26周": _MaxAge = 182; break;
                     case "1年": _MaxAge = 365; break;
-                    case "不限": _MaxAge = 2147483647; break;
+                    case "不限": _MaxAge = int.MaxValue; break;
                     default: _MaxAge = 14; break; 
 				}
 			}
@@ -364,7 +364,7 @@ namespace BlogReader
 			set
 			{
 				// Values are snapped up to the nearest step: 0 or negative becomes 10, 45 becomes
-				// 60, 500 becomes 1440. The manual value 2147483647 also becomes 1440 here, so it
+				// 60, 500 becomes 1440. The manual value int.MaxValue also becomes 1440 here, so it
 				// can be kept only through strRefreshRate.
 				if (value <= 10)
 					_RefreshRate = 10;
@@ -401,7 +401,7 @@ namespace BlogReader
 					case 240: return "每4小时";
 					case 480: return "每8小时";
 					case 1440: return "每天";
-					case 2147483647: return "手动";
+					case int.MaxValue: return "手动";
 					default: return "每小时(默认)"; 
 				}
 			}
@@ -418,7 +418,7 @@ namespace BlogReader
 					case "每4小时": _RefreshRate = 240; break;
 					case "每8小时": _RefreshRate = 480; break;
 					case "每天": _RefreshRate = 1440; break;
-					case "手动": _RefreshRate = 2147483647; break;
+					case "手动": _RefreshRate = int.MaxValue; break;
 					default : _RefreshRate = 60; break;
 				}
 			}
@@ -441,7 +441,7 @@ namespace BlogReader
 			{
 				switch (_MaxItemCount)
 				{
-					case 2147483647: return "不限(默认)";
+					case int.MaxValue: return "不限(默认)";
 					case 50: return "50项";
 					case 100: return "100项";
 					case 200: return "200项";
@@ -456,13 +456,13 @@ namespace BlogReader
 				// list.
 				switch (value)
 				{
-					case "不限(默认)" : _MaxItemCount = 2147483647; break;
+					case "不限(默认)" : _MaxItemCount = int.MaxValue; break;
 					case "50项" : _MaxItemCount = 50; break;
 					case "100项" : _MaxItemCount = 100; break;
 					case "200项" : _MaxItemCount = 200; break;
 					case "400项": _MaxItemCount = 400; break;
 					case "800项": _MaxItemCount = 800; break;
-					default : _MaxItemCount = 2147483647; break;
+					default : _MaxItemCount = int.MaxValue; break;
 				}
 			}
 		}
