@@ -150,7 +150,6 @@ namespace BlogReader
 		{
 			if (timedOut)
 			{
-				HttpWebRequest request = state as HttpWebRequest;
 				FinalizeWebRequest(requestState);
 				_ManualResetEvent.Set();
 			}
@@ -168,7 +167,7 @@ namespace BlogReader
 
 				Stream responseStream = myRequestState.webResponse.GetResponseStream();            
 				myRequestState.streamResponse = responseStream;
-				IAsyncResult asynchronousInputRead = responseStream.BeginRead(myRequestState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
+				responseStream.BeginRead(myRequestState.BufferRead, 0, BUFFER_SIZE, new AsyncCallback(ReadCallBack), myRequestState);
 			}
 			catch (Exception e)
 			{   
@@ -194,7 +193,7 @@ namespace BlogReader
 				if(read > 0)
 				{
 					myRequestState.streamRequest.Write(myRequestState.BufferRead,0,read);
-					IAsyncResult asynchronousResult = responseStream.BeginRead(myRequestState.BufferRead,0,BUFFER_SIZE,new AsyncCallback(ReadCallBack),myRequestState);
+					responseStream.BeginRead(myRequestState.BufferRead,0,BUFFER_SIZE,new AsyncCallback(ReadCallBack),myRequestState);
 					return;
 				}
 				else

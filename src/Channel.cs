@@ -439,7 +439,7 @@ namespace BlogReader
 
 				iterator = channelIterator.Current.SelectChildren("description", "http://purl.org/rss/1.0/");
 				iterator.MoveNext();
-				_Description = ((XPathNavigator)iterator.Current).Value.Trim();
+				_Description = iterator.Current.Value.Trim();
 
 			}
 			else

@@ -583,7 +583,7 @@ namespace BlogReader
 		/// </summary>
 		public virtual void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 		{
-            info.AddValue("Version", (int)1);
+            info.AddValue("Version", 1);
 			info.AddValue("Name",this._Name); 
 			// The parent is serialized by reference, so the formatter keeps the parent/child cycle
 			// as one object graph.

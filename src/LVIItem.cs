@@ -298,8 +298,6 @@ namespace BlogReader
         private void lviItem_CommentItemGot(object sender, EventArgs e)
         {
 
-            LVIItemEventArgs args = e as LVIItemEventArgs;
-            LVIItem lviItem = args.LVIItem;
             // The event can be raised from a background thread, so the row edit is marshalled onto
             // the list view's UI thread.
             this.ListView.Invoke(new MethodInvoker( this.AddCommentItem));
@@ -445,7 +443,7 @@ namespace BlogReader
             if (iItem.IsReaded == false)
             {
                 // A new Font object is created on every call.
-                this.Font = new Font("SimSun", (float)9, FontStyle.Bold);
+                this.Font = new Font("SimSun", 9, FontStyle.Bold);
                 this.ImageIndex = 2;
             }
             else
@@ -478,9 +476,9 @@ namespace BlogReader
                 }
 
                 if (isAllReaded)
-                    this.Font = new Font("SimSun", (float)9, FontStyle.Regular);
+                    this.Font = new Font("SimSun", 9, FontStyle.Regular);
                 else
-                    this.Font = new Font("SimSun", (float)9, FontStyle.Italic);
+                    this.Font = new Font("SimSun", 9, FontStyle.Italic);
                 this.ImageIndex = 3;
             }
         }

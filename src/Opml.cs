@@ -96,7 +96,7 @@ namespace BlogReader
                 channel.Description = description;
                 channel.Link = link;
 
-                Feed feed = new Feed(feedCategory, channel, url);
+                new Feed(feedCategory, channel, url);
             }
 
             return;
@@ -181,7 +181,7 @@ namespace BlogReader
                     channel.Link = link;
 
 
-                    Feed feed = new Feed(feedCategory, channel, url);
+                    new Feed(feedCategory, channel, url);
                 }
                 else
                 {

@@ -106,7 +106,7 @@ namespace BlogReader
             Channel channel = new Channel();
             channel.Feed = _Channel.Feed;
             string errorMessage = "";
-            bool retResult = channel.InvokeParse(_Channel.Feed.Url, ref errorMessage);
+            channel.InvokeParse(_Channel.Feed.Url, ref errorMessage);
             // No items from a source that reports itself modified is treated as a failure.
             if (channel.Items.Count <= 0 && channel.IsModified)
             {
