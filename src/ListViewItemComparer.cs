@@ -48,10 +48,10 @@ namespace BlogReader
 
 
         [DllImport("user32", EntryPoint = "SendMessage")]
-        internal static extern IntPtr SendMessage2(IntPtr Handle, int msg, IntPtr wParam, HDITEM lParam);
+        internal static extern IntPtr SendMessage(IntPtr Handle, int msg, IntPtr wParam, HDITEM lParam);
 
         [DllImport("user32", EntryPoint = "SendMessage")]
-        internal static extern IntPtr SendMessage3(IntPtr Handle, int msg, IntPtr wParam, IntPtr lParam);
+        internal static extern IntPtr SendMessage(IntPtr Handle, int msg, IntPtr wParam, IntPtr lParam);
 
         [DllImport("gdi32")]
         internal static extern bool DeleteObject(IntPtr hObject);
@@ -97,13 +97,13 @@ namespace BlogReader
         public void RefreshSortMarks(ListView listView)
         {
             // get the list view's header control item            
-            int mMsgGetHeader = 4096 + 31;    //LVM_FIRST + 31;
-            int mMsgGetItemW = 4608 + 11;     //HDM_FIRST + 11;
-            int mMsgSetItemW = 4608 + 12;     //HDM_FIRST + 12;
+            int mMsgGetHeader = (int)LVIItem.W32_LVM.LVM_GETHEADER;
+            int mMsgGetItemW = (int)LVIItem.BaseCodes.HDM_FIRST + 11;
+            int mMsgSetItemW = (int)LVIItem.BaseCodes.HDM_FIRST + 12;
             int mMsgHDIBITMAP = 4;
             int mMsgHDITEMBitmapFormat = 16;
             int mMsgHDITEMFormat = 2;
-            IntPtr hHeader = SendMessage3(listView.Handle, mMsgGetHeader, IntPtr.Zero, IntPtr.Zero);
+            IntPtr hHeader = SendMessage(listView.Handle, mMsgGetHeader, IntPtr.Zero, IntPtr.Zero);
 
             if (hHeader != IntPtr.Zero)
             {
@@ -114,7 +114,7 @@ namespace BlogReader
 
                 for (int i = 0; i < listView.Columns.Count; i++)
                 {
-                    if (SendMessage2(hHeader, mMsgGetItemW, (IntPtr)i, hdi).ToInt32() > 0)
+                    if (SendMessage(hHeader, mMsgGetItemW, (IntPtr)i, hdi).ToInt32() > 0)
                     {
                         IntPtr oldBitmap = hdi.hbm;
                         Marshal.FreeHGlobal(hdi.pszText);
@@ -142,7 +142,7 @@ namespace BlogReader
                         }
 
 
-                        SendMessage2(hHeader, mMsgSetItemW, (IntPtr)i, hdi);
+                        SendMessage(hHeader, mMsgSetItemW, (IntPtr)i, hdi);
                         if (oldBitmap != IntPtr.Zero && oldBitmap != hdi.hbm) DeleteObject(oldBitmap);
                     }
                 }
