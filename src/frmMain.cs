@@ -1391,8 +1391,8 @@ namespace BlogReader
 					GroupValue = int.MaxValue;break;
 			}
 
-			bool IsReadedItem=ckbReadedItem.Checked==true?true:false;
-			bool IsUnreadItem=ckbUnreadItem.Checked==true?true:false;
+			bool IsReadedItem=ckbReadedItem.Checked;
+			bool IsUnreadItem=ckbUnreadItem.Checked;
 			string[] keywords = KeyWordSearch.GenerateKeyWords(txtFilter.Text);
 			foreach(Item item in searchedItems)
 			{
@@ -1901,8 +1901,6 @@ namespace BlogReader
 			if(li == null)return;
 			if(e.Button == MouseButtons.Left && e.X >= 0 && e.X <= 15)
 			{
-				ListViewItemComparer comparer =
-					new ListViewItemComparer(-1, SortOrder.None);
 				listView.ListViewItemSorter = null;
 
 				Item item = li.Item;
@@ -2051,11 +2049,11 @@ namespace BlogReader
 			else
 				cea.Channel.Feed.FeedTreeNode.ForeColor = Color.Black;
 
-			ChangeNodeImageDelegate stnd = new ChangeNodeImageDelegate(ChangeNodeImage);
+			ChangeNodeImageDelegate cnid = new ChangeNodeImageDelegate(ChangeNodeImage);
 			object[] args = new object[2];
 			args[0] = cea.Channel.Feed.FeedTreeNode;
 			args[1] = 0;
-			this.Invoke(stnd, args);
+			this.Invoke(cnid, args);
 		}
 
 		public delegate void ChangeNodeImageDelegate(FeedTreeNode feedTreeNode, int ImageIndex);
@@ -2763,7 +2761,7 @@ namespace BlogReader
 
 		private void muiToolFilter_Activate(object sender, System.EventArgs e)
 		{
-			muiToolFilter.Checked = muiToolFilter.Checked?false:true;
+			muiToolFilter.Checked = !muiToolFilter.Checked;
 			this.splitterFilter.ToggleState();
 		}
 
