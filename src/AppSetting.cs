@@ -284,7 +284,7 @@ namespace BlogReader
 		/// </summary>
 		private static FeedCategory LoadSubscriptionsFromBinary()
 		{
-			FeedCategory ff = null;
+			FeedCategory feedCategory = null;
 			Stream stream = null;
 			BinaryFormatter binFormat = new BinaryFormatter();
 			if (!File.Exists("subscriptions.dat")&&File.Exists("subscriptions.dat.bak")) File.Copy("subscriptions.dat.bak","subscriptions.dat");
@@ -292,17 +292,17 @@ namespace BlogReader
 			{
 				stream = File.Open("subscriptions.dat", FileMode.Open);
 				//反序列化类
-				ff = (FeedCategory)binFormat.Deserialize(stream);
+				feedCategory = (FeedCategory)binFormat.Deserialize(stream);
 			}
 			catch(Exception)
 			{
-				ff = new FeedCategory("订阅的全部Blogs");
+				feedCategory = new FeedCategory("订阅的全部Blogs");
 			}
 			finally
 			{
 				if(stream != null) stream.Close();
 			}
-			return ff;
+			return feedCategory;
 		}
 
 		#endregion 订阅列表
@@ -372,24 +372,24 @@ namespace BlogReader
 		/// </summary>
 		private static FavoriteCategory LoadFavoriteFromBinary()
 		{
-			FavoriteCategory ff = null;
+			FavoriteCategory favoriteCategory = null;
 			Stream stream = null;
 			BinaryFormatter binFormat = new BinaryFormatter();
 			try
 			{
 				stream = File.Open("Favorite.dat", FileMode.Open);
 				//反序列化类
-				ff = (FavoriteCategory)binFormat.Deserialize(stream);
+				favoriteCategory = (FavoriteCategory)binFormat.Deserialize(stream);
 			}
 			catch(Exception)
 			{
-				ff = new FavoriteCategory("收藏的全部Blogs");
+				favoriteCategory = new FavoriteCategory("收藏的全部Blogs");
 			}
 			finally
 			{
 				if(stream != null) stream.Close();
 			}
-			return ff;
+			return favoriteCategory;
 		}
 		#endregion 收藏夹
 

@@ -528,7 +528,7 @@ namespace BlogReader
 			doc.XmlResolver = null;
 
 			AsyncRequestWeb request = null;
-			bool ff = false;
+			bool isParsed = false;
 			try
 			{
 				request = new AsyncRequestWeb(url,this._Feed==null?DateTime.MinValue:this._Feed.LastModified);
@@ -539,7 +539,7 @@ namespace BlogReader
 					return true;
 				}
 				doc.Load(request.WebStream);
-				ff = this.Parse(doc, ref ErrorMessage);
+				isParsed = this.Parse(doc, ref ErrorMessage);
 			}
 			catch(Exception ex)
 			{
@@ -550,7 +550,7 @@ namespace BlogReader
 				if (request != null && request.WebStream != null)
 					request.WebStream.Close();
 			}
-			return ff;
+			return isParsed;
 		}
 
 		/// <summary>
