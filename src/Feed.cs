@@ -116,21 +116,17 @@ namespace BlogReader
 			get { return this._UnreadCount; }
 			set
 			{
-				if (_UnreadCount != value)
-				{
-					_UnreadCount = value;
-					// ParentCategory and _FeedTreeNode must both be non-null before a changed
-					// count is set. The check above skips the refresh when the value is unchanged.
-					this.ParentCategory.CalcItemCount(); 
-					_FeedTreeNode.RefreshCount();
-				}
+				_UnreadCount = value;
+				// ParentCategory and _FeedTreeNode must both be non-null before a count is set.
+				// An unchanged value refreshes too: on load 0 is the value a feed already has.
+				this.ParentCategory.CalcItemCount(); 
+				_FeedTreeNode.RefreshCount();
 			}
 		}
 
 		/// <summary>
-		/// Both differences are subtracted, so positive arguments mean items were removed. Unlike
-		/// UnreadCount, this refreshes the category and tree node even when both differences are
-		/// zero.
+		/// Both differences are subtracted, so positive arguments mean items were removed. This
+		/// refreshes the category and tree node even when both differences are zero.
 		/// </summary>
 		public void UpdateCount(int ItemCountDiff, int UnreadCountDiff)
 		{

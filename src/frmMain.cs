@@ -2190,6 +2190,7 @@ namespace BlogReader
 			//停止获取Channel的线程(目的是在获取频道时点改变选择时停止获取Channel）
 			if(_getChannelThread.Thread != null && _getChannelThread.Thread.IsAlive)
 				_getChannelThread.Thread.Abort();
+			btnSubscribe.Enabled = false;
 			ListViewItemComparer comparer =
 				new ListViewItemComparer(-1, SortOrder.None);
 			listView.ListViewItemSorter = null;

@@ -210,7 +210,7 @@ namespace BlogReader.Tests
 				Harness.Call(form, "ImportFeed", opml, "Opml");
 				var folder = (FeedTreeNode)root.Nodes[0];
 				Assert.Equal("Sample feeds", folder.IFeed.Name);
-				Assert.Equal(new[] { "Sample Weblog", "Folder" }, Texts(folder));
+				Assert.Equal(new[] { "Sample Weblog(0/0)", "Folder(0/0)" }, Texts(folder));
 				Menu(form, "btnRefresh");
 				Assert.True(Harness.Pump(() => folder.Text == "Sample feeds(5/5)", 20000), folder.Text);
 
@@ -262,8 +262,8 @@ namespace BlogReader.Tests
 					Menu(form, "muiFileImportSharpReader");
 					var folder = (FeedTreeNode)tree.Nodes[0].Nodes[0];
 					Assert.Equal("SharpReader导入的Blog目录", folder.IFeed.Name);
-					Assert.Equal(new[] { "Weblog", "Notes" }, Texts(folder)); // no cache file: skipped
-					Assert.Equal(new[] { "Atom" }, Texts(folder.Nodes[1]));
+					Assert.Equal(new[] { "Weblog(0/0)", "Notes(0/0)" }, Texts(folder)); // no cache file: skipped
+					Assert.Equal(new[] { "Atom(0/0)" }, Texts(folder.Nodes[1]));
 					Menu(form, "btnRefresh");
 					Assert.True(Harness.Pump(() => folder.Text == "SharpReader导入的Blog目录(5/5)", 20000), folder.Text);
 					Harness.Exit(form);

@@ -124,6 +124,13 @@ namespace BlogReader.Tests
 				Assert.Equal(new[] { "Sample Weblog(3/3)", "Sample RDF Journal(2/2)" }, folder.Nodes.Cast<TreeNode>().Select(n => n.Text));
 				Assert.Equal("新建文件夹(5/5)", folder.Text);
 				Assert.Single(tree.Nodes[0].Nodes);
+
+				// A click in the tree after a preview turns 订阅 off: the list no longer shows the preview.
+				var subscribe = Harness.Get<TD.SandBar.ButtonItem>(form, "btnSubscribe");
+				Harness.Go(form, Harness.Url("atom03.xml"));
+				Assert.True(Harness.Pump(() => subscribe.Enabled, 3000));
+				tree.SelectedNode = folder.Nodes[0];
+				Assert.False(subscribe.Enabled);
 				Harness.Exit(form);
 			});
 		}

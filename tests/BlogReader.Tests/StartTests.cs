@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -25,6 +26,15 @@ namespace BlogReader.Tests
 				tree = Harness.Get<TreeView>(form, "treeView");
 				Assert.Equal("Sample Weblog(3/3)", tree.Nodes[0].Nodes[0].Text);
 				Assert.Equal(3, Harness.Get<ListView>(form, "listView").Items.Count);
+				// Counts are not stored: a feed with every item read shows (0/3) after a start, and
+				// its folders count it.
+				tree.SelectedNode = tree.Nodes[0].Nodes[0];
+				Harness.Call(form, "tvmuiMarkAllReaded_Click", null, EventArgs.Empty);
+				Harness.Exit(form);
+
+				form = Harness.StartMain();
+				tree = Harness.Get<TreeView>(form, "treeView");
+				Assert.Equal(new[] { "订阅的全部Blogs(0/3)", "Sample Weblog(0/3)" }, new[] { tree.Nodes[0].Text, tree.Nodes[0].Nodes[0].Text });
 				Harness.Exit(form);
 			});
 		}
