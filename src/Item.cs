@@ -1093,7 +1093,7 @@ namespace BlogReader
 				StringBuilder sb=new StringBuilder();
 				string[] ss=System.Text.RegularExpressions.Regex.Split(re,s1); 
 				for(int i=0;i<ss.GetLength(0)-1;i++)
-					if(System.Text.RegularExpressions.Regex.IsMatch(ss[i]+key,">[^<{]*"+s1))			   	
+					if(System.Text.RegularExpressions.Regex.IsMatch(sb.ToString()+ss[i]+key,">[^<{]*"+s1+"$"))			   	
 						sb.Append(ss[i]+"<font color=#e10900>"+key+"</font>");
 					else
 						sb.Append(ss[i]+key);

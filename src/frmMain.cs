@@ -2411,6 +2411,7 @@ namespace BlogReader
 					else 
 						ftn.FeedCategory.Name=e.Label;
 					ftn.RefreshText();
+					e.CancelEdit = true; // keeps the name(unread/total) text over the bare label
 				}
 				else
 				{

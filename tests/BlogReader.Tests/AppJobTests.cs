@@ -74,6 +74,7 @@ namespace BlogReader.Tests
 				Click(form, "tvmuiRename_Click");
 				Harness.TypeLabel(tree, weblog, "Renamed");
 				Assert.Equal("Renamed", weblog.Feed.Name);
+				Assert.Equal("Renamed(3/3)", weblog.Text);
 				Click(form, "tvmuiCopyLink_Click");
 				Assert.Equal(url, Clipboard.GetText());
 

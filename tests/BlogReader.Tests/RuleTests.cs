@@ -579,6 +579,8 @@ namespace BlogReader.Tests
 				KeyWordSearch.HighLightHtml("<p class=red>red fox</p>", new[] { "red" }));
 			Assert.Equal("<b><font color=#e10900>c++</font> <font color=#e10900>(a)</font> <font color=#e10900>a.b</font> c a axb</b>",
 				KeyWordSearch.HighLightHtml("<b>c++ (a) a.b c a axb</b>", new[] { "c++", "(a)", "a.b" }));
+			Assert.Equal("<i title=\"a a\"><font color=#e10900>a</font> b <font color=#e10900>a</font></i>",
+				KeyWordSearch.HighLightHtml("<i title=\"a a\">a b a</i>", new[] { "a" }));
 		}
 
 		[Fact]
