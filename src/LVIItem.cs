@@ -481,6 +481,9 @@ namespace BlogReader
                     this.Font = new Font("SimSun", 9, FontStyle.Italic);
                 this.ImageIndex = 3;
             }
+            // The cells keep their own font, so they follow the row's read state too.
+            foreach (ListViewSubItem subItem in this.SubItems)
+                subItem.Font = this.Font;
         }
 
         public Item Item

@@ -150,6 +150,7 @@ namespace BlogReader.Tests
 				Assert.Contains("The old lighthouse", Page(form));
 				Assert.False(Row(form, 1).IItem.IsReaded);
 				Assert.True(Harness.Pump(() => Row(form, 1).IItem.IsReaded, 3000), "row not read");
+				Assert.False(Row(form, 1).SubItems[2].Font.Bold, "author cell still bold");
 				Assert.Equal("Sample Weblog(2/3)", node.Text);
 
 				Shown(form).Feed.strAutoOpenLink = "总是";
